@@ -1852,7 +1852,7 @@ public class GameManager : MonoBehaviour
 		while (nextCell != null)
 		{
 			bool sign = false;
-			nextCell = nextCell.GetLeft(findPrincess: true, findCastle: false);
+			nextCell = nextCell.GetLeft(true, false);
 			if (nextCell != null)
 			{
 				for (int i = 0; i < nextCell.blockLines.Count; i++)
@@ -1882,7 +1882,7 @@ public class GameManager : MonoBehaviour
 		while (nextCell != null)
 		{
 			bool sign = false;
-			nextCell = nextCell.GetRight(findPrincess: true, findCastle: false);
+			nextCell = nextCell.GetRight(true, false);
 			if(nextCell != null)
 			{
 				for (int i = 0; i < nextCell.blockLines.Count; i++)
@@ -1924,7 +1924,7 @@ public class GameManager : MonoBehaviour
 		while (nextCell != null)
 		{
 			bool sign = false;
-			nextCell = nextCell.GetTopLeft(findPrincess: true, findCastle: false);
+			nextCell = nextCell.GetTopLeft(true, false);
 
 			if (nextCell != null)
 			{
@@ -1956,7 +1956,7 @@ public class GameManager : MonoBehaviour
 		while (nextCell != null)
 		{
 			bool sign = false;
-			nextCell = nextCell.GetBottomRight(findPrincess: true, findCastle: false);
+			nextCell = nextCell.GetBottomRight(true, false);
 
 			if (nextCell != null)
 			{
@@ -1999,7 +1999,7 @@ public class GameManager : MonoBehaviour
 		while (nextCell != null)
 		{
 			bool sign = false;
-			nextCell = nextCell.GetTopRight(findPrincess: true, findCastle: false);
+			nextCell = nextCell.GetTopRight(true, false);
 
 			if (nextCell != null)
 			{
@@ -2031,7 +2031,7 @@ public class GameManager : MonoBehaviour
 		while (nextCell != null)
 		{
 			bool sign = false;
-			nextCell = nextCell.GetBottomLeft(findPrincess: true, findCastle: false);
+			nextCell = nextCell.GetBottomLeft(true, false);
 
 			if (nextCell != null)
 			{

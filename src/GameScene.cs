@@ -92,7 +92,7 @@ public class GameScene : MonoBehaviour
         }
     }
 
-    public void ShowReviewPopup(bool isNative)
+    public void ShowReviewPopup(bool isNative = false)
     {
         var review = DGPopup.Create<ReviewPopup>(DGSingleton<PrefabPool>.Instance.PREFAB_POPUP_REVIEW, uiPopup);
         if (isNative)
@@ -101,7 +101,7 @@ public class GameScene : MonoBehaviour
         }
     }
 
-    public void RefreshText(bool animate, float delay)
+    public void RefreshText(bool animate = false, float delay = 0f)
     {
         if(animate)
         {

@@ -20,6 +20,7 @@ public class InHouse : MonoBehaviour
 
     void OnEnable()
     {
+        Initialize(DG.DGSingleton<FirebaseManager>.Instance.INHOUSE_REFRESH_TIME, DG.DGSingleton<FirebaseManager>.Instance.INHOUSE_DATA);
         StartCoroutine("_bannerTimer");
     }
 

@@ -53,7 +53,7 @@ public class Indicator : DGSingleton<Indicator>
 		}
 	}
 
-	public void FadeScene(string sceneName, float delay, bool showTip = false)
+	public void FadeScene(string sceneName, float delay = 0f, bool showTip = false)
 	{
 		for (int i = 0; i < tips.Count; i++)
 			tips[i].SetActive(false);

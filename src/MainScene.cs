@@ -337,7 +337,7 @@ public class MainScene : MonoBehaviour
 		}
 	}
 
-    public void RefreshText(bool animate, float delay)
+    public void RefreshText(bool animate = false, float delay = 0f)
     {
         if (animate)
         {

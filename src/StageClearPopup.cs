@@ -30,7 +30,7 @@ public class StageClearPopup : DGPopup
         if (DGSingleton<GameData>.Instance.currentScreen == GameData.GameScreen.ClassicGame)
         {
             Answers.LogLevelEnd(DGSingleton<GameData>.Instance.stage.ToString(), moveCount, true);
-            DGSingleton<DGAnalytics>.Instance.LogLevel(DGSingleton<GameData>.Instance.stage, moveCount);
+            DGSingleton<DGAnalytics>.Instance.LogLevel(DGSingleton<GameData>.Instance.stage, moveCount, true);
         }
 
     }
@@ -69,7 +69,7 @@ public class StageClearPopup : DGPopup
                     DGSingleton<GameData>.Instance.isAdsShown = true;
                 }
     
-                DGSingleton<Indicator>.Instance.FadeScene(Define.SCENE_MAIN, showOutTrans: false);
+                DGSingleton<Indicator>.Instance.FadeScene(Define.SCENE_MAIN, showTip: false);
             });
         }
         else

@@ -1,0 +1,40 @@
+/*
+ * Shows a picture on the Image of its object, from a sprite at hand or downloaded from an address.
+ * A failed download leaves the image as it was.
+ */
+using System.Collections;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace DG
+{
+    public enum ImageType
+    {
+        UIImage
+    }
+
+    public class DGPicture : MonoBehaviour
+    {
+        public void SetPictureWithSprite(ImageType type, Sprite sprite)
+        {
+            GetComponent<Image>().sprite = sprite;
+        }
+
+        public void SetPicture(ImageType type, string url)
+        {
+            StartCoroutine(_download(type, url));
+        }
+
+        private IEnumerator _download(ImageType type, string url)
+        {
+            WWW www = new WWW(url);
+            yield return www;
+
+            if (string.IsNullOrEmpty(www.error))
+            {
+                // Art is blank here, so the downloaded picture is a sprite named after its address.
+                SetPictureWithSprite(type, new Sprite(url));
+            }
+        }
+    }
+}

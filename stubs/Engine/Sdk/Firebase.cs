@@ -1,0 +1,242 @@
+// Stand-in for the Firebase Unity SDK (Firebase, .Analytics, .Auth, .Database, .RemoteConfig): nothing is
+// sent; analytics print, sign-in gives a local user, the database is an in-memory JSON tree and remote
+// config has no remote values, so its defaults stand.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+
+namespace Firebase
+{
+    public sealed class FirebaseApp
+    {
+        public static FirebaseApp Create()
+        {
+            Host.Print("[firebase] app create");
+            return new FirebaseApp();
+        }
+    }
+}
+
+namespace Firebase.Analytics
+{
+    public class Parameter
+    {
+        internal readonly string name;
+        internal readonly long value;
+        public Parameter(string parameterName, long parameterValue) { name = parameterName; value = parameterValue; }
+    }
+
+    public static class FirebaseAnalytics
+    {
+        public static string EventLevelUp { get { return "level_up"; } }
+        public static string ParameterLevel { get { return "level"; } }
+
+        public static void LogEvent(string name, params Parameter[] parameters)
+        {
+            Host.Print("[firebase] log event " + name + string.Concat(parameters.Select(p => " " + p.name + "=" + p.value)));
+        }
+
+        public static void SetUserProperty(string name, string property) { Host.Print("[firebase] user property " + name + "=" + property); }
+    }
+}
+
+namespace Firebase.Auth
+{
+    public class Credential
+    {
+        internal readonly string provider;
+        internal Credential(string provider) { this.provider = provider; }
+    }
+
+    public static class FacebookAuthProvider
+    {
+        public static Credential GetCredential(string accessToken) { return new Credential("facebook.com"); }
+    }
+
+    public class FirebaseUser
+    {
+        public string UserId { get; internal set; }
+        public string DisplayName { get; internal set; }
+    }
+
+    public sealed class FirebaseAuth
+    {
+        static FirebaseUser user;
+
+        static FirebaseAuth() { Host.Resetting += () => user = null; }
+
+        public static FirebaseAuth DefaultInstance { get; } = new FirebaseAuth();
+
+        public Task<FirebaseUser> SignInWithCredentialAsync(Credential credential)
+        {
+            if (user == null) user = new FirebaseUser { UserId = Guid.NewGuid().ToString("N"), DisplayName = "Local Player" };
+            Host.Print("[firebase] sign in with " + credential.provider + ": user " + user.UserId);
+            return Task.FromResult(user);
+        }
+    }
+}
+
+namespace Firebase.Database
+{
+    public class DatabaseError
+    {
+        public string Message { get; internal set; }
+    }
+
+    public class DataSnapshot
+    {
+        readonly JToken token;
+        internal DataSnapshot(JToken token) { this.token = token; }
+        public object Value { get { return token is JValue v ? v.Value : token; } }
+        public string GetRawJsonValue() { return token == null ? null : token.ToString(Formatting.None); }
+    }
+
+    public sealed class ValueChangedEventArgs : EventArgs
+    {
+        public DataSnapshot Snapshot { get; internal set; }
+        public DatabaseError DatabaseError { get; internal set; }
+    }
+
+    public class Query
+    {
+        internal readonly string path;
+        internal Query(string path) { this.path = path; }
+        public DatabaseReference Reference { get { return new DatabaseReference(path); } }
+
+        /// <summary>Raised on a later frame: once on subscribe and after each write at, under or above this path.</summary>
+        public event EventHandler<ValueChangedEventArgs> ValueChanged
+        {
+            add { FirebaseDatabase.listeners.Add((this, value)); FirebaseDatabase.Raise(this, value); }
+            remove { FirebaseDatabase.listeners.RemoveAll(l => l.query.path == path && l.handler == value); }
+        }
+
+        public Task<DataSnapshot> GetValueAsync()
+        {
+            var snapshot = FirebaseDatabase.Read(path);
+            Host.Print("[firebase] get " + path + " = " + (snapshot.GetRawJsonValue() ?? "null"));
+            return Task.FromResult(snapshot);
+        }
+    }
+
+    public sealed class DatabaseReference : Query
+    {
+        static readonly JsonSerializerSettings settings = new JsonSerializerSettings { DateParseHandling = DateParseHandling.None };
+
+        internal DatabaseReference(string path) : base(path) { }
+        public DatabaseReference Child(string pathString) { return new DatabaseReference(path + "/" + pathString.Trim('/')); }
+        public Task SetRawJsonValueAsync(string jsonValue) { return FirebaseDatabase.Write(path, JsonConvert.DeserializeObject<JToken>(jsonValue, settings)); }
+        public Task SetValueAsync(object value) { return SetRawJsonValueAsync(JsonConvert.SerializeObject(value)); }
+    }
+
+    public sealed class FirebaseDatabase
+    {
+        static JToken root;
+        internal static readonly List<(Query query, EventHandler<ValueChangedEventArgs> handler)> listeners = new List<(Query, EventHandler<ValueChangedEventArgs>)>();
+
+        static FirebaseDatabase() { Host.Resetting += () => { root = null; listeners.Clear(); }; }
+
+        public static FirebaseDatabase DefaultInstance { get; } = new FirebaseDatabase();
+        public DatabaseReference RootReference { get { return new DatabaseReference(""); } }
+
+        static string[] Keys(string path) { return path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries); }
+
+        internal static DataSnapshot Read(string path)
+        {
+            var token = root;
+            foreach (var key in Keys(path)) token = token is JObject o ? o[key] : null;
+            return new DataSnapshot(token == null ? null : token.DeepClone());
+        }
+
+        internal static Task Write(string path, JToken value)
+        {
+            Host.Print("[firebase] set " + path + " = " + (value == null ? "null" : value.ToString(Formatting.None)));
+            var keys = Keys(path);
+            if (value != null && value.Type == JTokenType.Null) value = null;
+            if (keys.Length == 0) root = value;
+            else
+            {
+                if (!(root is JObject)) root = new JObject();
+                var node = (JObject)root;
+                foreach (var key in keys.Take(keys.Length - 1))
+                {
+                    if (!(node[key] is JObject next)) node[key] = next = new JObject();
+                    node = next;
+                }
+                if (value == null) node.Remove(keys.Last());
+                else node[keys.Last()] = value;
+            }
+            foreach (var l in listeners.Where(l => (path + "/").StartsWith(l.query.path + "/") || (l.query.path + "/").StartsWith(path + "/")).ToArray())
+                Raise(l.query, l.handler);
+            return Task.CompletedTask;
+        }
+
+        /// <summary>Handlers run on the main loop with the value stored when they run.</summary>
+        internal static void Raise(Query query, EventHandler<ValueChangedEventArgs> handler)
+        {
+            Host.After(0, () => handler(query, new ValueChangedEventArgs { Snapshot = Read(query.path) }));
+        }
+    }
+}
+
+namespace Firebase.RemoteConfig
+{
+    public enum LastFetchStatus { Success, Failure, Pending }
+
+    public sealed class ConfigInfo
+    {
+        public DateTime FetchTime { get; internal set; }
+        public LastFetchStatus LastFetchStatus { get; internal set; } = LastFetchStatus.Pending;
+    }
+
+    public struct ConfigValue
+    {
+        internal string text;
+        public string StringValue { get { return text ?? ""; } }
+        public long LongValue { get { long.TryParse(text, out var v); return v; } }
+        public bool BooleanValue { get { bool.TryParse(text, out var v); return v; } }
+    }
+
+    public static class FirebaseRemoteConfig
+    {
+        static readonly Dictionary<string, string> values = new Dictionary<string, string>();
+        static bool fetched;
+
+        static FirebaseRemoteConfig() { Host.Resetting += () => { values.Clear(); fetched = false; Info = new ConfigInfo(); }; }
+
+        public static ConfigInfo Info { get; private set; } = new ConfigInfo();
+
+        public static void SetDefaults(IDictionary<string, object> defaults)
+        {
+            foreach (var pair in defaults) values[pair.Key] = Convert.ToString(pair.Value, CultureInfo.InvariantCulture);
+            Host.Print("[firebase] config defaults " + string.Join(",", defaults.Keys));
+        }
+
+        public static Task FetchAsync(TimeSpan cacheExpiration)
+        {
+            fetched = true;
+            Info = new ConfigInfo { FetchTime = DateTime.UtcNow, LastFetchStatus = LastFetchStatus.Success };
+            Host.Print("[firebase] config fetch: no remote values");
+            return Task.CompletedTask;
+        }
+
+        public static bool ActivateFetched()
+        {
+            bool activated = fetched;
+            fetched = false;
+            Host.Print("[firebase] config activate fetched: " + activated);
+            return activated;
+        }
+
+        public static ConfigValue GetValue(string key)
+        {
+            var value = new ConfigValue { text = values.TryGetValue(key, out var text) ? text : null };
+            Host.Print("[firebase] config " + key + " = " + value.StringValue);
+            return value;
+        }
+    }
+}
