@@ -14,11 +14,11 @@ public abstract class PlayerTest : IDisposable
 {
     protected readonly string Save = Directory.CreateTempSubdirectory("hexa-test").FullName;
     protected GameServerHost Server;
+    protected string Url;
 
     protected void Start(bool withServer = true, int seed = 1)
     {
-        string url = null;
-        if (withServer)
+        if (withServer && Server == null)
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -26,9 +26,9 @@ public abstract class PlayerTest : IDisposable
             probe.Stop();
             Server = new GameServerHost(port, Path.Combine(Save, "server"));
             Server.Start();
-            url = "http://127.0.0.1:" + port;
+            Url = "http://127.0.0.1:" + port;
         }
-        Player.Boot(Save, url);
+        Player.Boot(Save, withServer ? Url : null);
         UnityEngine.Random.InitState(seed);
     }
 

@@ -47,8 +47,8 @@ public static class Player
     public static string Execute(string line)
     {
         Host.Print("> " + line);
-        var parts = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
-        string cmd = parts[0], arg = parts.Length > 1 ? parts[1] : null, rest = parts.Length > 2 ? parts[2] : null;
+        string cmd = Token(line.Trim(), out var tail), arg = Token(tail, out var rest);
+        rest = rest.Length == 0 ? null : rest.Trim('"');
         string shown = "";
         if (cmd == "wait")
         {
@@ -75,6 +75,16 @@ public static class Player
         Host.Out.Write(shown);
         Host.Frame();
         return shown;
+    }
+
+    /// <summary>The first word, or a "quoted" path with spaces, and what follows it.</summary>
+    static string Token(string text, out string rest)
+    {
+        int end = text.StartsWith("\"") ? text.IndexOf('"', 1) : text.IndexOf(' ');
+        if (end < 0) end = text.Length;
+        var token = text.Substring(0, end).Trim('"');
+        rest = text.Substring(Math.Min(text.Length, end + 1)).Trim();
+        return token.Length == 0 ? null : token;
     }
 
     static void With(string path, Action<GameObject> action)

@@ -30,6 +30,8 @@ namespace UnityEngine
         internal static readonly List<MonoBehaviour> Behaviours = new List<MonoBehaviour>();
         internal static readonly List<Coroutine> Coroutines = new List<Coroutine>();
         internal static readonly List<KeyValuePair<double, Action>> Timers = new List<KeyValuePair<double, Action>>();
+        /// <summary>Network requests in flight: the phone's network answers between two frames, so a frame waits for them (up to 10 s of real time).</summary>
+        internal static readonly List<Task> Pending = new List<Task>();
         static readonly List<Object> destroyQueue = new List<Object>();
         static string pendingScene;
         static int building;
@@ -86,6 +88,8 @@ namespace UnityEngine
 
         public static void Frame()
         {
+            try { Task.WaitAll(Pending.ToArray(), 10000); } catch (AggregateException) { }
+            Pending.RemoveAll(t => t.IsCompleted);
             Frames++;
             Now = Frames * (double)FrameTime;
             Run(() =>
@@ -141,7 +145,7 @@ namespace UnityEngine
         public static void Reset(string persistentDataPath)
         {
             foreach (var go in Objects.ToArray()) Kill(go);
-            Objects.Clear(); Behaviours.Clear(); Coroutines.Clear(); Timers.Clear(); destroyQueue.Clear();
+            Objects.Clear(); Behaviours.Clear(); Coroutines.Clear(); Timers.Clear(); destroyQueue.Clear(); Pending.Clear();
             pendingScene = null; ActiveScene = ""; Frames = 0; Now = 0; building = 0;
             lock (Printed) { Printed.Clear(); }
             Input.keysUp.Clear();

@@ -128,7 +128,7 @@ namespace UnityEngine
         {
             this.url = url;
             var request = form == null ? client.GetAsync(url) : client.PostAsync(url, new FormUrlEncodedContent(form.fields));
-            request.ContinueWith(async t =>
+            Host.Pending.Add(request.ContinueWith(async t =>
             {
                 try
                 {
@@ -138,7 +138,7 @@ namespace UnityEngine
                 }
                 catch (Exception e) { error = (e.InnerException ?? e).Message; }
                 done = true;
-            }, TaskScheduler.Default);
+            }, TaskScheduler.Default).Unwrap());
         }
 
         public void Dispose() { }
