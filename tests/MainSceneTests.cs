@@ -125,6 +125,7 @@ public class MainSceneTests : PlayerTest
         StartAtMain();
         Do("tap btnFacebook");
         Wait(1.1f);
+        Do("tap EarnItemPopup(Clone)/btnClose");
         Do("tap btnFacebook");
         Wait(1.1f);
         Assert.True(Printed("[app] open url https://www.facebook.com/"));
@@ -133,6 +134,7 @@ public class MainSceneTests : PlayerTest
         Do("tap btnPromo");
         Do("key escape");
         Wait(0.5f);
+        Do("tap EarnItemPopup(Clone)/btnClose");
         Do("tap btnPromo");
         Do("key escape");
         Wait(0.5f);

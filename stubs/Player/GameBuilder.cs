@@ -38,8 +38,11 @@ static class GameBuilder
         scene.txtHammerCount = Item("Hammer", 1, -200, out scene.hammerPlus);
         scene.txtRefreshCount = Item("Refresh", 2, 0, out scene.refreshPlus);
         scene.itemRefreshOk = Btn("itemRefreshOk", scene.animButtons.transform, scene, "OnClickItemRefreshOk", null, 200, 0, false).gameObject;
-        foreach (var field in new[] { "itemHammerEffect", "itemRefreshEffect", "touchLockHammer", "touchLockRefresh" })
-            typeof(GameScene).GetField(field).SetValue(scene, Ui.Img(field, canvas, 0, 0, 720, 1280, false).gameObject);
+        // The effects only light the board; the item locks cover the blocks, so only the board takes a touch.
+        foreach (var field in new[] { "itemHammerEffect", "itemRefreshEffect" })
+            typeof(GameScene).GetField(field).SetValue(scene, NoTouch(Ui.Img(field, canvas, 0, 0, 720, 1280, false)));
+        scene.touchLockHammer = Ui.Img("touchLockHammer", canvas, 0, -470, 720, 200, false).gameObject;
+        scene.touchLockRefresh = Ui.Img("touchLockRefresh", canvas, 0, -470, 720, 200, false).gameObject;
     }
 
     /// <summary>The GameManager with its parents (game, board, blocks, missions, popups), move text, frames,
@@ -60,13 +63,14 @@ static class GameBuilder
         gm.txtMoveCount = Ui.Label("txtMoveCount", ui, "", 250, 540);
         gm.imgMissionFrame.color = gm.imgMoveFrame.color = new Color(1f, 1f, 1f, 0f);
 
-        gm.uiTutorial = Ui.Img("uiTutorial", canvas, 0, 0, 720, 1280, false).gameObject;
+        gm.uiTutorial = NoTouch(Ui.Img("uiTutorial", canvas, 0, 0, 720, 1280, false));
         gm.animTutorial = Ui.Anim(gm.uiTutorial);
         gm.touchLockBottom = Ui.Img("touchLockBottom", canvas, 0, -470, 720, 340, false).gameObject;
         gm.touchLockAll = Ui.Img("touchLockAll", canvas, 0, 0, 720, 1280, false).gameObject;
         gm.uiPopup = (RectTransform)Ui.Node("uiPopup", canvas, 0, 0, 720, 1280).transform;
 
         var clear = Ui.Add<StageClearPopup>("popupClear", gm.uiPopup, 0, 0, 720, 1280, false);
+        clear.gameObject.AddComponent<Image>().color = new Color(0, 0, 0, 0.5f);
         clear.anim = Ui.Anim(clear.gameObject);
         clear.txtLevel = Ui.Label("txtLevel", clear.transform, "", 0, 300);
         Buttons(clear, "Next", "StageList", "Share");
@@ -81,10 +85,12 @@ static class GameBuilder
         {
             return made[field] = Ui.Node(name, null, 0, 0, w, h);
         }
-        T Popup<T>(string field, string name, string title, string close = null) where T : DGPopup
+        // Popups are modal: their dimmed background takes the touches meant for what lies below.
+        T Popup<T>(string field, string name, string title, string close = null, bool modal = true) where T : DGPopup
         {
-            var popup = Root(field, name, 720, 1280).AddComponent<T>();
-            if (title != null) Ui.Label("txtTitle", popup.transform, title, 0, 400);
+            var popup = Root(field, name, 720, modal ? 1280 : 200).AddComponent<T>();
+            if (modal) popup.gameObject.AddComponent<Image>().color = new Color(0, 0, 0, 0.5f);
+            if (title != null) Ui.Label("txtTitle", popup.transform, title, 0, 400).raycastTarget = modal;
             if (close != null) Btn(close, popup.transform, popup, "Close", null, 0, -400);
             return popup;
         }
@@ -140,10 +146,10 @@ static class GameBuilder
         missionPopup.grid = Ui.Add<GridLayoutGroup>("grid", missionPopup.transform, 0, 250, 500, 100);
         missionPopup.txtMission = new List<Text>();
         for (int i = 0; i < 5; i++) missionPopup.txtMission.Add(Ui.Label("txtMission", missionPopup.transform, "", 0, 100 - 50 * i, false));
-        var combo = Popup<ComboPopup>("PREFAB_POPUP_COMBO", "ComboPopup", "Combo");
+        var combo = Popup<ComboPopup>("PREFAB_POPUP_COMBO", "ComboPopup", "Combo", null, false);
         combo.txtCombo = Ui.Label("txtCombo", combo.transform);
-        Popup<CommonPopup>("PREFAB_POPUP_ITEM_HAMMER", "ItemHammerPopup", "Tap a cell to break its blocks.", "btnClose");
-        Popup<CommonPopup>("PREFAB_POPUP_ITEM_REFRESH", "ItemRefreshPopup", "Tap OK for three new blocks.", "btnClose");
+        Popup<CommonPopup>("PREFAB_POPUP_ITEM_HAMMER", "ItemHammerPopup", "Tap a cell to break its blocks.", "btnClose", false);
+        Popup<CommonPopup>("PREFAB_POPUP_ITEM_REFRESH", "ItemRefreshPopup", "Tap OK for three new blocks.", "btnClose", false);
         foreach (var kind in new[] { "Hammer", "Refresh" })
         {
             var shop = Popup<ItemShopPopup>("PREFAB_POPUP_SHOP_" + kind.ToUpper(), "Shop" + kind + "Popup", kind + ": 1 for 50, 3 for 105, 9 for 270, 18 for 495 gems");
@@ -193,6 +199,12 @@ static class GameBuilder
             t.gameObject.SetActive(path[0] != '!');
         }
         return root;
+    }
+
+    static GameObject NoTouch(Graphic graphic)
+    {
+        graphic.raycastTarget = false;
+        return graphic.gameObject;
     }
 
     static Button Btn(string name, Transform parent, Object target, string method, object arg = null, float x = 0, float y = 0, bool active = true)

@@ -119,6 +119,7 @@ static class MainBuilder
     static GameObject Popup<T>(string close, System.Action<T> fill) where T : DGPopup
     {
         var p = Ui.Add<T>(typeof(T).Name, null, 0, 0, 720, 1280);
+        p.gameObject.AddComponent<Image>().color = new Color(0, 0, 0, 0.5f);
         var anim = typeof(T).GetField("anim");
         if (anim != null) anim.SetValue(p, Ui.Anim(p.gameObject, "HEXA - Popup Close2@0.3=Close"));
         fill(p);

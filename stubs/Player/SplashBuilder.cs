@@ -30,6 +30,7 @@ static class SplashBuilder
 
         var indicator = new GameObject("Indicator").AddComponent<Indicator>();
         indicator.canvas = indicator.gameObject.AddComponent<Canvas>();
+        indicator.canvas.sortingOrder = 100;
         indicator.indicator = Ui.Node("Loading", indicator.transform);
         indicator.imgBlack = Ui.Img("Black", indicator.indicator.transform, 0, 0, 720, 1280);
         indicator.cgFade = Ui.Add<CanvasGroup>("Fade", indicator.transform, 0, 0, 720, 1280, false);

@@ -16,6 +16,7 @@ namespace UnityEngine
 
     public sealed class Canvas : Behaviour
     {
+        public int sortingOrder;
         public Camera worldCamera { get; set; }
     }
 

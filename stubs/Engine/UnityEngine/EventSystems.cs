@@ -3,6 +3,7 @@
 // hit it would: to the first object up its parent chain that handles the event.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.Events;
 
 namespace UnityEngine.EventSystems
@@ -75,10 +76,24 @@ namespace UnityEngine.EventSystems
         public void OnDrag(PointerEventData eventData) { Execute(EventTriggerType.Drag, eventData); }
     }
 
-    /// <summary>The player's pointer: down, drag, up and click on a named object, at its position.</summary>
+    /// <summary>The player's pointer: down, drag, up and click on a named object, at its position. As on the
+    /// screen, the topmost graphic there takes the touch: an overlay that covers the object gets it instead.</summary>
     public static class Pointer
     {
         internal static GameObject dragging;
+
+        static GameObject Raycast(GameObject hit)
+        {
+            Vector2 p = hit.transform.position;
+            GameObject top = null;
+            var roots = Host.Objects.Where(g => g.transform.parent == null && g.activeInHierarchy).OrderBy(g => g.GetComponent<Canvas>()?.sortingOrder ?? 0);
+            foreach (var g in roots.SelectMany(r => r.GetComponentsInChildren<UI.Graphic>()))
+                if (g.enabled && g.raycastTarget && RectTransformUtility.RectangleContainsScreenPoint(g.rectTransform, p, null)) top = g.gameObject;
+            if (top == null) return hit;
+            for (var t = top.transform; t != null; t = t.parent) if (t.gameObject == hit) return top;
+            Host.Print("[player] " + hit.name + " is covered by " + top.name);
+            return top;
+        }
 
         static PointerEventData Data(GameObject hit, Vector2 position)
         {
@@ -102,6 +117,7 @@ namespace UnityEngine.EventSystems
         public static void Tap(GameObject hit)
         {
             Vector2 p = hit.transform.position;
+            hit = Raycast(hit);
             Send<IPointerDownHandler>(hit, p, (h, d) => h.OnPointerDown(d));
             Send<IPointerUpHandler>(hit, p, (h, d) => h.OnPointerUp(d));
             Send<IPointerClickHandler>(hit, p, (h, d) => h.OnPointerClick(d));
@@ -111,6 +127,8 @@ namespace UnityEngine.EventSystems
         public static void Drag(GameObject hit, GameObject target)
         {
             Vector2 start = hit.transform.position;
+            var top = Raycast(hit);
+            if (top != hit && !top.transform.IsChildOf(hit.transform)) { Send<IPointerDownHandler>(top, start, (h, d) => h.OnPointerDown(d)); return; }
             dragging = hit;
             Send<IPointerDownHandler>(hit, start, (h, d) => h.OnPointerDown(d));
             Vector2 grab = (Vector2)hit.transform.position - start;
