@@ -11,6 +11,7 @@ static class GameBuilder
     {
         var canvas = Ui.Add<Canvas>("Canvas", null, 0, 0, 720, 1280).transform;
         var scene = canvas.gameObject.AddComponent<GameScene>();
+        canvas.gameObject.AddComponent<FPSDisplay>();
         var gm = BuildGameManager(canvas);
         scene.animBlock = gm.animBlock;
         scene.animGameUI = gm.animGameUI;

@@ -11,6 +11,10 @@ static class MainBuilder
         var main = Ui.Add<MainScene>("MainScene", null, 0, 0, 720, 1280);
         main.gameObject.AddComponent<Canvas>();
         var ui = main.uiParent = (RectTransform)Ui.Node("uiParent", main.transform, 0, 0, 720, 1280).transform;
+        var background = Ui.Add<OffsetLoop>("imgBackground", ui, 0, 0, 720, 1280);
+        background.material = new Material("Background Stripes");
+        background.frame = 4;
+        background.duration = 1f;
         main.txtGemCount = Ui.Label("txtGemCount", ui, "", -250, 590);
         main.btnShop = Btn("btnShop", ui, main, "OnClickShop", 250, 590).gameObject;
         main.txtLevel = Ui.Label("txtLevel", ui, "", 0, 380);
@@ -21,6 +25,7 @@ static class MainBuilder
         main.txtGiftLevel = Ui.Label("txtGiftLevel", main.giftNotYet.transform);
         main.giftReady = Off("giftReady", main.btnGift.transform);
         main.giftParticle = Off("giftParticle", main.btnGift.transform);
+        main.giftParticle.AddComponent<DGAutoLoader>().prefabForLoad = Ui.Prefab(Ui.Node("Chest Sparkles", null).AddComponent<ParticleSystem>().gameObject);
         main.btnStart = Btn("btnStart", ui, main, "OnClickMainStage");
         main.btnAllClear = Off("btnAllClear", ui);
         main.guideArrow = Ui.Img("guideArrow", ui, 0, 176, 60, 60).rectTransform;
@@ -34,7 +39,8 @@ static class MainBuilder
         inHouse.imgBanner = banner.gameObject.AddComponent<DG.DGPicture>();
         banner.onClick.AddPersistentCall(inHouse, "OnClick");
         main.uiDoor = Ui.Node("uiDoor", main.transform, 0, 0, 720, 1280);
-        main.animDoor = Ui.Anim(main.uiDoor);
+        main.animDoor = Ui.Anim(main.uiDoor, "HEXA - Door Close@0.2=PlaySound(Door Close)");
+        main.uiDoor.AddComponent<SFXAnimatorPlayer>();
         main.uiPopup = (RectTransform)Ui.Node("uiPopup", main.transform, 0, 0, 720, 1280).transform;
     }
 

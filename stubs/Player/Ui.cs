@@ -67,14 +67,16 @@ static class Ui
         return f;
     }
 
-    /// <summary>An animator whose given states call a method when they have played so long ("state@seconds=Method").</summary>
+    /// <summary>An animator whose given states call a method when they have played so long ("state@seconds=Method" or "...=Method(text)").</summary>
     public static Animator Anim(GameObject go, params string[] events)
     {
         var a = go.AddComponent<Animator>();
         foreach (var e in events)
         {
-            int at = e.LastIndexOf('@'), eq = e.LastIndexOf('=');
-            a.AddStateEvent(e.Substring(0, at), float.Parse(e.Substring(at + 1, eq - at - 1), System.Globalization.CultureInfo.InvariantCulture), e.Substring(eq + 1));
+            int at = e.LastIndexOf('@'), eq = e.LastIndexOf('='), open = e.IndexOf('(', eq);
+            string method = open < 0 ? e.Substring(eq + 1) : e.Substring(eq + 1, open - eq - 1);
+            a.AddStateEvent(e.Substring(0, at), float.Parse(e.Substring(at + 1, eq - at - 1), System.Globalization.CultureInfo.InvariantCulture), method,
+                open < 0 ? null : e.Substring(open + 1, e.Length - open - 2));
         }
         return a;
     }

@@ -70,6 +70,7 @@ namespace UnityEngine
             public string state;
             public float time;
             public string method;
+            public string argument;
         }
 
         [SerializeField] List<StateEvent> m_StateEvents = new List<StateEvent>();
@@ -77,9 +78,9 @@ namespace UnityEngine
         readonly Dictionary<int, int> plays = new Dictionary<int, int>();
 
         /// <summary>What the builder would set on the state's clip: call a method after the state has played that long.</summary>
-        public void AddStateEvent(string state, float time, string method)
+        public void AddStateEvent(string state, float time, string method, string argument = null)
         {
-            m_StateEvents.Add(new StateEvent { state = state, time = time, method = method });
+            m_StateEvents.Add(new StateEvent { state = state, time = time, method = method, argument = argument });
         }
 
         public string GetState(int layer = 0) { return states.TryGetValue(layer, out var s) ? s : null; }
@@ -96,7 +97,7 @@ namespace UnityEngine
                 var ev = e;
                 Host.After(e.time, () =>
                 {
-                    if (this != null && gameObject.activeInHierarchy && plays[layer] == play) gameObject.SendMessage(ev.method);
+                    if (this != null && gameObject.activeInHierarchy && plays[layer] == play) gameObject.SendMessage(ev.method, ev.argument);
                 });
             }
         }
