@@ -57,8 +57,10 @@ namespace UnityEngine
         public Material(string name) { this.name = name; }
     }
 
+    /// <summary>Blank placeholder art with its native size.</summary>
     public sealed class Sprite : Object
     {
+        public Vector2 size = new Vector2(100, 100);
         public Sprite(string name) { this.name = name; }
     }
 

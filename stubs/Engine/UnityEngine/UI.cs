@@ -29,8 +29,7 @@ namespace UnityEngine.UI
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
 
-        /// <summary>Placeholder art has no size of its own, so the image keeps its rectangle.</summary>
-        public void SetNativeSize() { if (sprite != null) rectTransform.sizeDelta = rectTransform.sizeDelta; }
+        public void SetNativeSize() { if (sprite != null) rectTransform.sizeDelta = sprite.size; }
     }
 
     public class Selectable : UIBehaviour
