@@ -99,6 +99,8 @@ static class GameBuilder
         var board = Root("PREFAB_BOARD", "Board", 720, 800).AddComponent<Board>();
         board.cellParent = (RectTransform)Ui.Node("cellParent", board.transform, 0, 0, 720, 800).transform;
         var cell = Root("PREFAB_BOARD_CELL", "Cell", 105, 90).AddComponent<Cell>();
+        // The cell's hexagon takes its touches (the editor finds the cell by the graphic hit); lines and obstacles do not.
+        cell.gameObject.AddComponent<Image>().sprite = Ui.Art("Cell");
         cell.blockLines = Lines(cell.gameObject);
         // A block covers one cell's centre only (cells are 105 x 90 apart), so a drop finds one cell.
         var block = Root("PREFAB_BLOCK", "Block", 100, 86).AddComponent<Block>();
@@ -181,10 +183,11 @@ static class GameBuilder
         var lines = new List<BlockLine>();
         foreach (BlockLine.BlockLineType type in System.Enum.GetValues(typeof(BlockLine.BlockLineType)))
         {
-            var line = Ui.Img(type.ToString(), parent.transform, 0, 0, 100, 86).gameObject.AddComponent<BlockLine>();
+            var line = NoTouch(Ui.Img(type.ToString(), parent.transform, 0, 0, 100, 86)).AddComponent<BlockLine>();
             line.lineType = type;
             line.parentObject = parent;
             line.imgBlock = Ui.Img("imgBlock", line.transform, 0, 0, 100, 86, false);
+            line.imgBlock.raycastTarget = false;
             lines.Add(line);
         }
         return lines;
@@ -196,7 +199,7 @@ static class GameBuilder
         foreach (var path in paths)
         {
             var t = root.transform;
-            foreach (var part in path.TrimStart('!').Split('/')) t = t.Find(part) ?? Ui.Img(part, t).transform;
+            foreach (var part in path.TrimStart('!').Split('/')) t = t.Find(part) ?? NoTouch(Ui.Img(part, t)).transform;
             t.gameObject.SetActive(path[0] != '!');
         }
         return root;

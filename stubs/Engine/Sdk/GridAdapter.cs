@@ -81,6 +81,9 @@ namespace frame8.ScrollRectItemsAdapter.Util.GridView
                     holders.Add(new TCellVH { root = (RectTransform)Object.Instantiate(parameters.cellPrefab, parameters.content).transform });
                     holders[i].CollectViews();
                 }
+                Vector2 cell = ((RectTransform)parameters.cellPrefab.transform).sizeDelta, area = parameters.content.sizeDelta;
+                int columns = Mathf.Max(1, (int)(area.x / cell.x));
+                holders[i].root.localPosition = new Vector3((i % columns + 0.5f) * cell.x - area.x / 2, area.y / 2 - (i / columns + 0.5f) * cell.y, 0);
                 holders[i].itemIndex = start + i;
                 UpdateCellViewsHolder(holders[i]);
             }
