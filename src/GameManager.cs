@@ -1637,6 +1637,7 @@ public class GameManager : MonoBehaviour
 
 				roads.Add(cell);
 				roads.Add(linkCell);
+				break;
 			}
 			else
 			{
@@ -1691,7 +1692,7 @@ public class GameManager : MonoBehaviour
 				for (int i = 0; i < cells.Count; i++)
 				{
 					Cell linkCell = cells[i];
-					if (linkCell.HasPrincess)
+					if (linkCell.HasPrincess && !cell.HasPrincess)
 					{
 						nextCell = linkCell;
 						roads.Clear();

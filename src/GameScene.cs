@@ -354,7 +354,7 @@ public class GameScene : MonoBehaviour
             }
             else if (index == 2 || DGSingleton<GameData>.Instance.stage == 15)
             {
-                if (DGSingleton<GameData>.Instance.user.RefreshCount > 0)
+                if (DGSingleton<GameData>.Instance.user.RefreshCount > 0 || DGSingleton<GameData>.Instance.stage == 15)
                 {
                     selectedItem = ItemType.Refresh;
 
@@ -450,7 +450,7 @@ public class GameScene : MonoBehaviour
 
     public void OnClickItemRefreshOk()
     {
-        if (DGSingleton<GameData>.Instance.user.RefreshCount > 0)
+        if (DGSingleton<GameData>.Instance.user.RefreshCount > 0 || DGSingleton<GameData>.Instance.stage == 15)
         {
             CommonPopup itemHamer = uiPopup.gameObject.GetComponentInChildren<CommonPopup>();
             if (itemHamer != null)

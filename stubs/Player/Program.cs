@@ -11,6 +11,8 @@ using UnityEngine.UI;
 
 public static class Player
 {
+    static readonly string definedServer = Define.ServerUrl;
+
     public static int Main(string[] args)
     {
         string server = null, save = Path.Combine(Path.GetTempPath(), "hexa-save");
@@ -34,7 +36,7 @@ public static class Player
     public static void Boot(string saveDir, string serverUrl)
     {
         Host.Reset(saveDir);
-        if (serverUrl != null) Define.ServerUrl = serverUrl.TrimEnd('/');
+        Define.ServerUrl = serverUrl != null ? serverUrl.TrimEnd('/') : definedServer;
         Host.Scenes[Define.SCENE_SPLASH] = SplashBuilder.Build;
         Host.Scenes[Define.SCENE_MAIN] = MainBuilder.Build;
         Host.Scenes[Define.SCENE_GAME] = GameBuilder.Build;

@@ -30,8 +30,9 @@ namespace UnityEngine
         internal static readonly List<MonoBehaviour> Behaviours = new List<MonoBehaviour>();
         internal static readonly List<Coroutine> Coroutines = new List<Coroutine>();
         internal static readonly List<KeyValuePair<double, Action>> Timers = new List<KeyValuePair<double, Action>>();
-        /// <summary>Network requests in flight: the phone's network answers between two frames, so a frame waits for them (up to 10 s of real time).</summary>
-        internal static readonly List<Task> Pending = new List<Task>();
+        /// <summary>Network requests in flight: a prompt answer comes between two frames, so a frame waits for a
+        /// request until it has been out 2 s of real time; a slower one lets the frames (and its timeout) run on.</summary>
+        internal static readonly List<KeyValuePair<Task, DateTime>> Pending = new List<KeyValuePair<Task, DateTime>>();
         static readonly List<Object> destroyQueue = new List<Object>();
         static string pendingScene;
         static int building;
@@ -88,8 +89,12 @@ namespace UnityEngine
 
         public static void Frame()
         {
-            try { Task.WaitAll(Pending.ToArray(), 10000); } catch (AggregateException) { }
-            Pending.RemoveAll(t => t.IsCompleted);
+            foreach (var p in Pending.ToArray())
+            {
+                var left = p.Value - DateTime.UtcNow;
+                if (left > TimeSpan.Zero) p.Key.Wait(left);
+            }
+            Pending.RemoveAll(p => p.Key.IsCompleted || p.Value <= DateTime.UtcNow);
             Frames++;
             Now = Frames * (double)FrameTime;
             Run(() =>

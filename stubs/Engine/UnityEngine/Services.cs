@@ -128,7 +128,7 @@ namespace UnityEngine
         {
             this.url = url;
             var request = form == null ? client.GetAsync(url) : client.PostAsync(url, new FormUrlEncodedContent(form.fields));
-            Host.Pending.Add(request.ContinueWith(async t =>
+            var answered = request.ContinueWith(async t =>
             {
                 try
                 {
@@ -138,7 +138,8 @@ namespace UnityEngine
                 }
                 catch (Exception e) { error = (e.InnerException ?? e).Message; }
                 done = true;
-            }, TaskScheduler.Default).Unwrap());
+            }, TaskScheduler.Default).Unwrap();
+            Host.Pending.Add(new KeyValuePair<Task, DateTime>(answered, DateTime.UtcNow.AddSeconds(2)));
         }
 
         public void Dispose() { }
