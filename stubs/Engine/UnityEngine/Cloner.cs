@@ -29,7 +29,7 @@ namespace UnityEngine
 
         static GameObject CopyTree(GameObject go, Dictionary<object, object> map)
         {
-            var copy = new GameObject(go.name, false, go.m_ActiveSelf);
+            var copy = new GameObject(go.name, go.m_ActiveSelf);
             map[go] = copy;
             Transform from = go.transform, to = copy.transform;
             map[from] = to;

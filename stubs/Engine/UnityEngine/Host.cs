@@ -70,8 +70,6 @@ namespace UnityEngine
                     if (go.transform.parent == null) Activate(go);
         }
 
-        internal static bool IsBuilding { get { return building > 0; } }
-
         /// <summary>Turns a built object into a prefab template: never awake, copied by Instantiate.</summary>
         public static GameObject MakePrefab(GameObject go)
         {

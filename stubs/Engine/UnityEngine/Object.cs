@@ -77,12 +77,7 @@ namespace UnityEngine
             Host.Register(this);
         }
 
-        internal GameObject(string name, bool template, bool active) : this(name)
-        {
-            m_IsTemplate = template;
-            m_ActiveSelf = active;
-            if (template) Host.Objects.Remove(this);
-        }
+        internal GameObject(string name, bool active) : this(name) { m_ActiveSelf = active; }
 
         public Transform transform { get { return m_Transform; } }
         public GameObject gameObject { get { return this; } }
