@@ -18,7 +18,7 @@ static class EditorBuilder
 
         ui.uiStage = (RectTransform)Ui.Node("uiStage", canvas, 0, 0, 720, 1280, false).transform;
         var scroll = Ui.Add<MapEditorScroll>("Scroll", ui.uiStage, 0, -40, 720, 1100);
-        var cell = Btn("StageButton", null, null, null);
+        var cell = Ui.Btn("StageButton", null, null, null);
         var stage = cell.gameObject.AddComponent<EditorStageButton>();
         cell.onClick.AddPersistentCall(stage, "OnClick");
         stage.button = cell;
@@ -44,7 +44,7 @@ static class EditorBuilder
         ui.tgJailPrincess = Tgl("tgJailPrincess", null, -30);
         ui.designTools = new List<Button>();
         string[] tools = { "hidden", "locked", "fixed", "crystal", "flat", "rainbow", "zombie1", "zombie2", "princess", "castle", "road", "rope", "freeze", "jail" };
-        for (int i = 0; i < tools.Length; i++) ui.designTools.Add(Btn(tools[i], editor, ui, "OnClickDesignTool", i, -288 + 144 * (i % 5), -390 - 80 * (i / 5)));
+        for (int i = 0; i < tools.Length; i++) ui.designTools.Add(Ui.Btn(tools[i], editor, ui, "OnClickDesignTool", i, -288 + 144 * (i % 5), -390 - 80 * (i / 5)));
         ui.targetColors = new List<GameObject>();
         ui.inputColors = new List<InputField>();
         for (int i = 0; i < 7; i++)
@@ -59,10 +59,10 @@ static class EditorBuilder
 
         var menu = ui.uiMenu = (RectTransform)Ui.Node("uiMenu", canvas, 0, 0, 720, 1280, false).transform;
         string[] menus = { "New", "Save", "Load", "Play" };
-        for (int i = 0; i < menus.Length; i++) Btn("btn" + menus[i], menu, ui, "OnClick" + menus[i], null, -288 + 144 * i, 600);
+        for (int i = 0; i < menus.Length; i++) Ui.Btn("btn" + menus[i], menu, ui, "OnClick" + menus[i], null, -288 + 144 * i, 600);
         ui.btnPlay = menu.Find("btnPlay").gameObject;
         ui.txtLevel = Ui.Label("txtLevel", menu, "", 200, 530);
-        Btn("btnEnd", canvas, ui, "OnClickEndPlay", null, 288, 600);
+        Ui.Btn("btnEnd", canvas, ui, "OnClickEndPlay", null, 288, 600);
         ui.txtEditorMessage = Ui.Label("txtEditorMessage", canvas, "", 0, 490);
         ui.txtEditorMessage.raycastTarget = false;
 
@@ -70,13 +70,6 @@ static class EditorBuilder
         ui.popupName.GetComponent<Image>().color = new Color(0, 0, 0, 0.5f);
         Ui.Label("txtTitle", ui.popupName.transform, "Your name for the levels you make", 0, 200);
         ui.inputName = Ui.Field("inputName", ui.popupName.transform, null, null);
-        Btn("btnSubmit", ui.popupName.transform, ui, "OnClickSubmitName", null, 0, -150);
-    }
-
-    static Button Btn(string name, Transform parent, Object target, string method, object arg = null, float x = 0, float y = 0)
-    {
-        var button = Ui.Btn(name, parent, target, method, arg, x, y);
-        button.gameObject.AddComponent<ButtonClickSound>();
-        return button;
+        Ui.Btn("btnSubmit", ui.popupName.transform, ui, "OnClickSubmitName", null, 0, -150);
     }
 }

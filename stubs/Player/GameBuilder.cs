@@ -24,21 +24,21 @@ static class GameBuilder
         var ui = gm.animGameUI.transform;
         scene.txtLevelA = Ui.Label("txtLevelA", ui, "", 0, 610);
         scene.txtLevelB = Ui.Label("txtLevelB", ui, "", 0, 470);
-        Btn("btnPause", ui, scene, "OnClickPause", null, -290, 610);
-        Btn("btnSettings", ui, scene, "OnClickSettings", null, -120, 610);
-        scene.btnShop = Btn("btnShop", ui, scene, "OnClickShop", null, 270, 610).gameObject;
+        Ui.Btn("btnPause", ui, scene, "OnClickPause", null, -290, 610);
+        Ui.Btn("btnSettings", ui, scene, "OnClickSettings", null, -120, 610);
+        scene.btnShop = Ui.Btn("btnShop", ui, scene, "OnClickShop", null, 270, 610).gameObject;
         scene.txtGemCount = Ui.Label("txtGemCount", scene.btnShop.transform);
 
         scene.animButtons = Ui.Anim(Ui.Node("Buttons", canvas, 0, -590, 720, 100));
         Text Item(string kind, int index, float x, out GameObject plus)
         {
-            var button = Btn("btn" + kind, scene.animButtons.transform, scene, "OnClickItem", index, x);
+            var button = Ui.Btn("btn" + kind, scene.animButtons.transform, scene, "OnClickItem", index, x);
             plus = Ui.Img(kind.ToLower() + "Plus", button.transform, 60, 30, 40, 40).gameObject;
             return Ui.Label("txt" + kind + "Count", button.transform, "", 60, 30);
         }
         scene.txtHammerCount = Item("Hammer", 1, -200, out scene.hammerPlus);
         scene.txtRefreshCount = Item("Refresh", 2, 0, out scene.refreshPlus);
-        scene.itemRefreshOk = Btn("itemRefreshOk", scene.animButtons.transform, scene, "OnClickItemRefreshOk", null, 200, 0, false).gameObject;
+        scene.itemRefreshOk = Ui.Btn("itemRefreshOk", scene.animButtons.transform, scene, "OnClickItemRefreshOk", null, 200, 0, false).gameObject;
         // The effects only light the board; the item locks cover the blocks, so only the board takes a touch.
         foreach (var field in new[] { "itemHammerEffect", "itemRefreshEffect" })
             typeof(GameScene).GetField(field).SetValue(scene, NoTouch(Ui.Img(field, canvas, 0, 0, 720, 1280, false)));
@@ -92,7 +92,7 @@ static class GameBuilder
             var popup = Root(field, name, 720, modal ? 1280 : 200).AddComponent<T>();
             if (modal) popup.gameObject.AddComponent<Image>().color = new Color(0, 0, 0, 0.5f);
             if (title != null) Ui.Label("txtTitle", popup.transform, title, 0, 400).raycastTarget = modal;
-            if (close != null) Btn(close, popup.transform, popup, "Close", null, 0, -400);
+            if (close != null) Ui.Btn(close, popup.transform, popup, "Close", null, 0, -400);
             return popup;
         }
 
@@ -158,7 +158,7 @@ static class GameBuilder
             var shop = Popup<ItemShopPopup>("PREFAB_POPUP_SHOP_" + kind.ToUpper(), "Shop" + kind + "Popup", kind + ": 1 for 50, 3 for 105, 9 for 270, 18 for 495 gems");
             shop.anim = Ui.Anim(shop.gameObject, "HEXA - Popup Close2@0.3=Close");
             Buttons(shop, kind + "1", kind + "3", kind + "9", kind + "18");
-            Btn("btnClose", shop.transform, shop, "OnBackButtonPressed", null, 0, -400);
+            Ui.Btn("btnClose", shop.transform, shop, "OnBackButtonPressed", null, 0, -400);
             Popup<CommonPopup>("PREFAB_POPUP_SHOP_" + kind.ToUpper() + "_OK", "Shop" + kind + "OkPopup", kind + " added!", "btnOk");
         }
         Buttons(Popup<PausePopup>("PREFAB_POPUP_PAUSE", "PausePopup", "Paused"), "Resume", "Retry", "Home");
@@ -211,16 +211,9 @@ static class GameBuilder
         return graphic.gameObject;
     }
 
-    static Button Btn(string name, Transform parent, Object target, string method, object arg = null, float x = 0, float y = 0, bool active = true)
-    {
-        var button = Ui.Btn(name, parent, target, method, arg, x, y, active);
-        button.gameObject.AddComponent<ButtonClickSound>();
-        return button;
-    }
-
     /// <summary>Buttons "btnX" calling the target's OnClickX, one below the other.</summary>
     static void Buttons(MonoBehaviour target, params string[] names)
     {
-        for (int i = 0; i < names.Length; i++) Btn("btn" + names[i], target.transform, target, "OnClick" + names[i], null, 0, 100 - 100 * i);
+        for (int i = 0; i < names.Length; i++) Ui.Btn("btn" + names[i], target.transform, target, "OnClick" + names[i], null, 0, 100 - 100 * i);
     }
 }

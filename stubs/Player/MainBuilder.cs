@@ -55,7 +55,7 @@ static class MainBuilder
             Btn("btnBgmMute", p.transform, p, "OnClickBgmMute", -250, 200);
             Btn("btnSfxMute", p.transform, p, "OnClickSfxMute", -250, 0);
             Btn("btnSupporters", p.transform, p, "OnClickSupporters", 0, -200);
-            Ui.Btn("btnRookie", p.transform, p, "OnClickRookie", null, -300, 560).image.color = new Color(1, 1, 1, 0);
+            Ui.Btn("btnRookie", p.transform, p, "OnClickRookie", null, -300, 560, sound: false).image.color = new Color(1, 1, 1, 0);
         });
         pool.PREFAB_POPUP_SUPPORTER = Popup<Ixrera.SupporterPanel>("Close", p => Ui.Label("txtTitle", p.transform, "Supporters", 0, 500));
         pool.PREFAB_POPUP_SHOP = Popup<ShopPopup>("OnBackButtonPressed", p =>
@@ -135,9 +135,7 @@ static class MainBuilder
 
     static Button Btn(string name, Transform parent, Object target, string method, float x = 0, float y = 0, bool active = true)
     {
-        var b = Ui.Btn(name, parent, target, method, null, x, y, active);
-        b.gameObject.AddComponent<ButtonClickSound>();
-        return b;
+        return Ui.Btn(name, parent, target, method, null, x, y, active);
     }
 
     static GameObject Off(string name, Transform parent) { return Ui.Img(name, parent, 0, 0, 100, 100, false).gameObject; }

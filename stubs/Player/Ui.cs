@@ -34,10 +34,12 @@ static class Ui
         return i;
     }
 
-    public static Button Btn(string name, Transform parent, Object target, string method, object arg = null, float x = 0, float y = 0, bool active = true)
+    /// <summary>A button with its click sound (a hidden button is silent) and a persistent call.</summary>
+    public static Button Btn(string name, Transform parent, Object target, string method, object arg = null, float x = 0, float y = 0, bool active = true, bool sound = true)
     {
         var image = Img(name, parent, x, y, 160, 80, active);
         var b = image.gameObject.AddComponent<Button>();
+        if (sound) b.gameObject.AddComponent<ButtonClickSound>();
         b.image = image;
         if (method != null) b.onClick.AddPersistentCall(target, method, arg);
         return b;
