@@ -37,7 +37,7 @@ namespace UnityEngine
         static string pendingScene;
         static int building;
         static readonly MainLoopScheduler scheduler = new MainLoopScheduler();
-        static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 
         public static void Print(string line)
         {
@@ -169,7 +169,7 @@ namespace UnityEngine
 
         internal static MethodInfo Method(Type type, string name, int argc)
         {
-            string key = type.FullName + "|" + name + "|" + argc;
+            var key = (type, name, argc);
             lock (methods)
             {
                 if (methods.TryGetValue(key, out var found)) return found;
