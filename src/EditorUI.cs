@@ -602,7 +602,8 @@ public class EditorUI : MonoBehaviour {
 		int v = int.Parse (str);
 		v = Mathf.Min (7, v);
 		v = Mathf.Max (1, v);
-		Instance.stageLists [DGSingleton<GameData>.Instance.stage].hard = v;
+		if (Instance.stageLists.ContainsKey(DGSingleton<GameData>.Instance.stage))
+			Instance.stageLists [DGSingleton<GameData>.Instance.stage].hard = v;
 		inputHard.text = v + "";
 	}
 

@@ -2149,7 +2149,8 @@ public class GameManager : MonoBehaviour
 				popupClear.SetActive(true);
 
 				//여기서 해당 레벨이 리뷰 레벨인지 확인합니다.
-				if (DGSingleton<GameData>.Instance.stage >= DGSingleton<FirebaseManager>.Instance.REVIEW_POPUP_LEVEL
+				if (DGSingleton<GameData>.Instance.currentScreen == GameData.GameScreen.ClassicGame
+					&& DGSingleton<GameData>.Instance.stage >= DGSingleton<FirebaseManager>.Instance.REVIEW_POPUP_LEVEL
 					&& PlayerPrefs.GetInt(Define.KEY_REVIEWED_ID, 0) != DGSingleton<FirebaseManager>.Instance.REVIEW_POPUP_ID)
 				{
 					DOVirtual.DelayedCall(0.5f, () =>
@@ -2159,7 +2160,8 @@ public class GameManager : MonoBehaviour
 				}
 
 				//여기서 해당 레벨이 iOS native 리뷰 팝업 레벨인지 확인하구
-				else if (Application.platform == RuntimePlatform.IPhonePlayer
+				else if (DGSingleton<GameData>.Instance.currentScreen == GameData.GameScreen.ClassicGame
+					&& Application.platform == RuntimePlatform.IPhonePlayer
 					&& DGSingleton<GameData>.Instance.stage >= DGSingleton<FirebaseManager>.Instance.REVIEW_POPUP_IOS_NATIVE_LEVEL
 					&& PlayerPrefs.GetInt(Define.KEY_IOS_NATIVE_REVIEWED_ID, 0) != DGSingleton<FirebaseManager>.Instance.REVIEW_POPUP_IOS_NATIVE_ID
 					&& float.Parse(DGSingleton<DGNative>.Instance.OSVersion) >= 10.3f)

@@ -70,6 +70,7 @@ public class EditorSceneTests : PlayerTest
         Assert.Equal(new[] { 5, 0, 0, 2 }, Stage.mission.colorTarget);
         Assert.Equal(25, Stage.move);
         Assert.Equal(4, Stage.colorMax);
+        Do("type inputHard 9");
 
         Tap("btnSave", 1f);
         var saved = Saved(out var stage);
@@ -109,6 +110,18 @@ public class EditorSceneTests : PlayerTest
         Assert.Equal(3, (int)Saved(out stage)["hard"]);
         Tap("btnEnd");
         Assert.Equal(3, Marks("StageButton(Clone)[1]"));
+
+        // Dragging the list up four rows shows level 20, a review level: its play-test clears with no review popup.
+        Do("drag \"StageButton(Clone)[16]\" \"StageButton(Clone)[0]\"");
+        Tap("StageButton(Clone)[3]", 1f);
+        Assert.Equal("Level 20", Text("uiMenu/txtLevel"));
+        Tap("tgColor");
+        foreach (var i in new[] { 0, 1, 2 }) Do("type inputColor" + i + " 0");
+        Tap("btnPlay");
+        Tap("MissionPopup(Clone)/btnOk", 1.5f);
+        Do("drag Block(Clone) \"Cell 20\"");
+        Wait(4f);
+        Assert.NotNull(Find("popupClear"));
         AssertNoErrors();
     }
 }

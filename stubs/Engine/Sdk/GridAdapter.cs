@@ -1,10 +1,12 @@
 // Stand-in for the Optimized ScrollView Adapter grid (frame8.Logic.Misc.Visual.UI,
 // frame8.ScrollRectItemsAdapter.Util and .GridView): for a page of items from the scroll position it
 // makes cell views from the params' prefab under its content (only while the content is live), reuses
-// them and hands each to UpdateCellViewsHolder; 0 items removes the views.
+// them and hands each to UpdateCellViewsHolder; 0 items removes the views. A drag on the list scrolls
+// it by the rows the finger moved.
 using System.Collections.Generic;
 using frame8.Logic.Misc.Visual.UI;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace frame8.Logic.Misc.Visual.UI
 {
@@ -41,13 +43,40 @@ namespace frame8.ScrollRectItemsAdapter.Util.GridView
         public virtual void CollectViews() { views = GetViews(); }
     }
 
+    /// <summary>The list's scroll rect: a finger moving up by a row's height shows the next row.</summary>
+    public class ListDrag : MonoBehaviour, IPointerDownHandler, IDragHandler
+    {
+        internal System.Action<int> scrollRows;
+        internal float rowHeight;
+        float pressed;
+        int moved;
+
+        public void OnPointerDown(PointerEventData eventData) { pressed = eventData.position.y; moved = 0; }
+
+        public void OnDrag(PointerEventData eventData)
+        {
+            int rows = (int)System.Math.Round((eventData.position.y - pressed) / rowHeight);
+            if (rows != moved) scrollRows(rows - moved);
+            moved = rows;
+        }
+    }
+
     public abstract class GridAdapter<TParams, TCellVH> where TParams : GridParams where TCellVH : CellViewsHolder, new()
     {
         readonly List<TCellVH> holders = new List<TCellVH>();
         TParams parameters;
         int count, first;
 
-        public void Init(TParams parameters) { this.parameters = parameters; }
+        Vector2 Cell { get { return ((RectTransform)parameters.cellPrefab.transform).sizeDelta; } }
+        int Columns { get { return Mathf.Max(1, (int)(parameters.content.sizeDelta.x / Cell.x)); } }
+
+        public void Init(TParams parameters)
+        {
+            this.parameters = parameters;
+            var drag = parameters.content.gameObject.AddComponent<ListDrag>();
+            drag.rowHeight = Cell.y;
+            drag.scrollRows = rows => ScrollTo(Mathf.Clamp(first + rows * Columns, 0, Mathf.Max(0, count - parameters.pageSize)));
+        }
 
         public void ChangeItemCountTo(int itemsCount)
         {
@@ -81,9 +110,8 @@ namespace frame8.ScrollRectItemsAdapter.Util.GridView
                     holders.Add(new TCellVH { root = (RectTransform)Object.Instantiate(parameters.cellPrefab, parameters.content).transform });
                     holders[i].CollectViews();
                 }
-                Vector2 cell = ((RectTransform)parameters.cellPrefab.transform).sizeDelta, area = parameters.content.sizeDelta;
-                int columns = Mathf.Max(1, (int)(area.x / cell.x));
-                holders[i].root.localPosition = new Vector3((i % columns + 0.5f) * cell.x - area.x / 2, area.y / 2 - (i / columns + 0.5f) * cell.y, 0);
+                Vector2 cell = Cell, area = parameters.content.sizeDelta;
+                holders[i].root.localPosition = new Vector3((i % Columns + 0.5f) * cell.x - area.x / 2, area.y / 2 - (i / Columns + 0.5f) * cell.y, 0);
                 holders[i].itemIndex = start + i;
                 UpdateCellViewsHolder(holders[i]);
             }
