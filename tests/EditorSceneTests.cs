@@ -122,6 +122,9 @@ public class EditorSceneTests : PlayerTest
         Do("drag Block(Clone) \"Cell 20\"");
         Wait(4f);
         Assert.NotNull(Find("popupClear"));
+        int printed = Host.Printed.Count;
+        Do("tap btnNext");
+        lock (Host.Printed) Assert.Contains("[audio] play Button delay 0 volume 1", Host.Printed.Skip(printed));
         AssertNoErrors();
     }
 }

@@ -55,8 +55,14 @@ public class GameSceneTests : PlayerTest
         Assert.Equal("27", Text("txtMoveCount"));
         Assert.All(Find("missionParent").GetComponentsInChildren<Text>(), t => Assert.Equal("3", t.text));
         Assert.Equal(3, Find("blockParent").GetComponentsInChildren<Block>().Length);
+        Data.playData.moved = 19;
         Drag("Cell 20");
         Assert.Equal(1, Lines("Cell 20"));
+        Assert.Contains("txtMoveCount \"10\" #FFDF29FF", Do("show"));
+        Data.playData.moved = 24;
+        Drag("Cell 40");
+        Assert.Contains("txtMoveCount \"5\" #FF2F00FF", Do("show"));
+        Assert.Contains("<1: HEXA - Item Hammer Shake> <2: HEXA - Item Refresh Shake>", Do("show"));
         AssertNoErrors();
     }
 

@@ -38,6 +38,7 @@ public class MainSceneTests : PlayerTest
         Assert.Equal("HEXA - Door Open", Find("uiDoor").GetComponent<Animator>().GetState());
         Wait(3.5f);
         Assert.Equal(Define.SCENE_GAME, Host.ActiveScene);
+        Assert.DoesNotContain("Tip ", Do("show"));
     }
 
     [Fact]
@@ -68,7 +69,7 @@ public class MainSceneTests : PlayerTest
         Do("tap btnSettings");
         Do("set slBGM 40");
         Assert.Equal("40%", Text("txtBGM"));
-        Assert.Equal(0.4f, DGSingleton<MusicManager>.Instance.audioSource.volume, 3);
+        Assert.Contains("MusicManager volume 0.40", Do("show"));
         Do("set slSFX 50");
         Do("tap btnSupporters");
         Assert.True(Printed("[audio] play Button delay 0 volume 0.5"));

@@ -11,7 +11,7 @@ public class PartsTests : PlayerTest
         PlayerPrefs.SetInt(Define.LEVEL, 10);
         GameData.Instance.isLevelUp = true;
         Wait(2f);
-        Assert.Equal(62, EventSystem.current.pixelDragThreshold);
+        Assert.Contains("EventSystem drag threshold 62", Do("show"));
         Assert.True(Printed("[audio] play Door Close"));
         Wait(1.5f);
         Assert.NotNull(Find("giftParticle/Chest Sparkles(Clone)"));
@@ -19,7 +19,7 @@ public class PartsTests : PlayerTest
         var loop = Find("imgBackground").GetComponent<OffsetLoop>();
         float offset = loop.material.mainTextureOffset.y;
         Wait(0.25f);
-        Assert.Equal((offset + 0.25f) % 1f, loop.material.mainTextureOffset.y, 3);
+        Assert.Contains(string.Format("imgBackground texture offset (0.00, {0:0.00})", (offset + 0.25f) % 1f), Do("show"));
 
         GameData.Instance.user.GemCount = 400;
         MainScene.Instance.RefreshText(true, 0);

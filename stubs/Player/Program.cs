@@ -150,14 +150,17 @@ public static class Player
 
     static string Describe(Component c)
     {
-        if (c is Text t) return " \"" + t.text.Replace("\n", "\\n") + "\"";
+        if (c is Text t) return " \"" + t.text.Replace("\n", "\\n") + "\"" + (t.color != Color.white ? " " + t.color : "");
         if (c is Image i) return (i.color != Color.white ? " " + i.color : "") + (i.fillAmount < 1 ? " fill " + i.fillAmount.ToString("0.00") : "");
         if (c is Button b) return b.interactable ? " [button]" : " [button off]";
         if (c is Toggle tg) return tg.isOn ? " [x]" : " [ ]";
         if (c is Slider s) return " [slider " + s.value + "]";
         if (c is InputField f) return " [input \"" + f.text + "\"]";
         if (c is CanvasGroup g && g.alpha < 1) return " alpha " + g.alpha.ToString("0.00");
-        if (c is Animator a && a.GetState() != null) return " <" + a.GetState() + ">";
+        if (c is Animator a) return string.Concat(Enumerable.Range(0, a.layerCount).Where(l => a.GetState(l) != null).Select(l => " <" + (l > 0 ? l + ": " : "") + a.GetState(l) + ">"));
+        if (c is AudioSource au) return " volume " + au.volume.ToString("0.00");
+        if (c is EventSystem e) return " drag threshold " + e.pixelDragThreshold;
+        if (c is OffsetLoop o) return string.Format(" texture offset ({0:0.00}, {1:0.00})", o.material.mainTextureOffset.x, o.material.mainTextureOffset.y);
         return "";
     }
 }

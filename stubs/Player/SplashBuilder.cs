@@ -36,7 +36,7 @@ static class SplashBuilder
         indicator.cgFade = Ui.Add<CanvasGroup>("Fade", indicator.transform, 0, 0, 720, 1280, false);
         indicator.tips = new List<GameObject>();
         string[] tips = { "Fill a hexagon with one colour to clear it.", "Three in a row of one colour clear.", "Use the hammer to break a block.", "Refresh deals three new blocks." };
-        for (int i = 0; i < tips.Length; i++) indicator.tips.Add(Ui.Label("Tip " + (i + 1), indicator.transform, tips[i], 0, -500, false).gameObject);
+        for (int i = 0; i < tips.Length; i++) indicator.tips.Add(Ui.Label("Tip " + (i + 1), indicator.cgFade.transform, tips[i], 0, -500, false).gameObject);
 
         var music = new GameObject("MusicManager").AddComponent<MusicManager>();
         music.audioSource = music.gameObject.AddComponent<AudioSource>();

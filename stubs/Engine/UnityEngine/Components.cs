@@ -4,6 +4,7 @@
 // GUI.Label (collected for the player's show command).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 
 namespace UnityEngine
@@ -86,6 +87,7 @@ namespace UnityEngine
         }
 
         public string GetState(int layer = 0) { return states.TryGetValue(layer, out var s) ? s : null; }
+        public int layerCount { get { return states.Count == 0 ? 0 : states.Keys.Max() + 1; } }
 
         public void Play(string stateName, int layer = -1)
         {

@@ -107,8 +107,7 @@ namespace UnityEngine.EventSystems
                 var handlers = t.gameObject.GetComponents<T>();
                 if (handlers.Length == 0) continue;
                 var data = Data(hit, position);
-                foreach (var h in handlers)
-                    if (!(h is Behaviour b) || b.isActiveAndEnabled) Host.Guard(() => call(h, data));
+                foreach (var h in handlers.Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToArray()) Host.Guard(() => call(h, data));
                 return true;
             }
             return false;
