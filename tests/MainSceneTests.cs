@@ -91,6 +91,12 @@ public class MainSceneTests : PlayerTest
         Host.Run(() => FirebaseDatabase.DefaultInstance.RootReference.Child("users").Child(uid).Child("gemCount").SetValueAsync(555));
         Wait(0.1f);
         Assert.Equal("555", Text("txtGemCount"));
+
+        // The next launch on this device signs in by itself and brings the cloud copy back over lost prefs.
+        System.IO.File.Delete(System.IO.Path.Combine(Save, "prefs.json"));
+        StartAtMain();
+        Assert.True(Printed("[firebase] sign in with facebook.com: user " + uid));
+        Assert.Equal("555", Text("txtGemCount"));
     }
 
     [Fact]

@@ -1,7 +1,9 @@
 // Stand-in for the Facebook SDK for Unity (Facebook.Unity): init, app events and a login that succeeds
-// with a local access token; nothing is sent.
+// with a local access token; nothing is sent. The device's one account keeps its token in
+// facebook_token in persistentDataPath: init restores it, each login gives it again, log out drops it.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 
@@ -35,6 +37,8 @@ namespace Facebook.Unity
     {
         static FB() { Host.Resetting += () => { IsInitialized = false; AccessToken.CurrentAccessToken = null; }; }
 
+        static string TokenFile { get { return Path.Combine(Application.persistentDataPath, "facebook_token"); } }
+
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
 
@@ -44,6 +48,7 @@ namespace Facebook.Unity
             Host.After(0, () =>
             {
                 IsInitialized = true;
+                if (File.Exists(TokenFile)) AccessToken.CurrentAccessToken = new AccessToken(File.ReadAllText(TokenFile));
                 if (onInitComplete != null) onInitComplete();
             });
         }
@@ -60,7 +65,12 @@ namespace Facebook.Unity
             Host.Print("[facebook] log in with " + string.Join(",", permissions ?? new string[0]));
             Host.After(0, () =>
             {
-                AccessToken.CurrentAccessToken = new AccessToken("EAA" + Guid.NewGuid().ToString("N"));
+                if (!File.Exists(TokenFile))
+                {
+                    Directory.CreateDirectory(Application.persistentDataPath);
+                    File.WriteAllText(TokenFile, "EAA" + Guid.NewGuid().ToString("N"));
+                }
+                AccessToken.CurrentAccessToken = new AccessToken(File.ReadAllText(TokenFile));
                 if (callback != null) callback(new LoginResult());
             });
         }
@@ -69,6 +79,7 @@ namespace Facebook.Unity
         {
             Host.Print("[facebook] log out");
             AccessToken.CurrentAccessToken = null;
+            File.Delete(TokenFile);
         }
     }
 }

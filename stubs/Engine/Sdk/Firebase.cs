@@ -1,10 +1,15 @@
 // Stand-in for the Firebase Unity SDK (Firebase, .Analytics, .Auth, .Database, .RemoteConfig): nothing is
-// sent; analytics print, sign-in gives a local user, the database is an in-memory JSON tree and remote
-// config has no remote values, so its defaults stand.
+// sent; analytics print, sign-in gives a local user whose uid follows from the Facebook token, the
+// database is a JSON tree kept in firebase_database.json and remote config fetches the values published
+// in remote_config.json (a name-to-value object; without it the defaults stand), both in
+// persistentDataPath.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -49,13 +54,13 @@ namespace Firebase.Auth
 {
     public class Credential
     {
-        internal readonly string provider;
-        internal Credential(string provider) { this.provider = provider; }
+        internal readonly string provider, token;
+        internal Credential(string provider, string token) { this.provider = provider; this.token = token; }
     }
 
     public static class FacebookAuthProvider
     {
-        public static Credential GetCredential(string accessToken) { return new Credential("facebook.com"); }
+        public static Credential GetCredential(string accessToken) { return new Credential("facebook.com", accessToken); }
     }
 
     public class FirebaseUser
@@ -66,15 +71,13 @@ namespace Firebase.Auth
 
     public sealed class FirebaseAuth
     {
-        static FirebaseUser user;
-
-        static FirebaseAuth() { Host.Resetting += () => user = null; }
-
         public static FirebaseAuth DefaultInstance { get; } = new FirebaseAuth();
 
+        /// <summary>The same token always signs in to the same user.</summary>
         public Task<FirebaseUser> SignInWithCredentialAsync(Credential credential)
         {
-            if (user == null) user = new FirebaseUser { UserId = Guid.NewGuid().ToString("N"), DisplayName = "Local Player" };
+            var uid = Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(credential.token))).Substring(0, 28).ToLowerInvariant();
+            var user = new FirebaseUser { UserId = uid, DisplayName = "Local Player" };
             Host.Print("[firebase] sign in with " + credential.provider + ": user " + user.UserId);
             return Task.FromResult(user);
         }
@@ -138,7 +141,15 @@ namespace Firebase.Database
         static JToken root;
         internal static readonly List<(Query query, EventHandler<ValueChangedEventArgs> handler)> listeners = new List<(Query, EventHandler<ValueChangedEventArgs>)>();
 
-        static FirebaseDatabase() { Host.Resetting += () => { root = null; listeners.Clear(); }; }
+        static string FilePath { get { return Path.Combine(Application.persistentDataPath, "firebase_database.json"); } }
+
+        static FirebaseDatabase()
+        {
+            Load();
+            Host.Resetting += () => { Load(); listeners.Clear(); };
+        }
+
+        static void Load() { root = File.Exists(FilePath) ? JToken.Parse(File.ReadAllText(FilePath)) : null; }
 
         public static FirebaseDatabase DefaultInstance { get; } = new FirebaseDatabase();
         public DatabaseReference RootReference { get { return new DatabaseReference(""); } }
@@ -170,6 +181,8 @@ namespace Firebase.Database
                 if (value == null) node.Remove(keys.Last());
                 else node[keys.Last()] = value;
             }
+            Directory.CreateDirectory(Application.persistentDataPath);
+            File.WriteAllText(FilePath, root == null ? "{}" : root.ToString());
             foreach (var l in listeners.Where(l => (path + "/").StartsWith(l.query.path + "/") || (l.query.path + "/").StartsWith(path + "/")).ToArray())
                 Raise(l.query, l.handler);
             return Task.CompletedTask;
@@ -204,9 +217,9 @@ namespace Firebase.RemoteConfig
     public static class FirebaseRemoteConfig
     {
         static readonly Dictionary<string, string> values = new Dictionary<string, string>();
-        static bool fetched;
+        static Dictionary<string, string> fetched;
 
-        static FirebaseRemoteConfig() { Host.Resetting += () => { values.Clear(); fetched = false; Info = new ConfigInfo(); }; }
+        static FirebaseRemoteConfig() { Host.Resetting += () => { values.Clear(); fetched = null; Info = new ConfigInfo(); }; }
 
         public static ConfigInfo Info { get; private set; } = new ConfigInfo();
 
@@ -218,16 +231,19 @@ namespace Firebase.RemoteConfig
 
         public static Task FetchAsync(TimeSpan cacheExpiration)
         {
-            fetched = true;
+            var path = Path.Combine(Application.persistentDataPath, "remote_config.json");
+            fetched = (File.Exists(path) ? JObject.Parse(File.ReadAllText(path)) : new JObject()).Properties()
+                .ToDictionary(p => p.Name, p => p.Value.Type == JTokenType.String ? (string)p.Value : p.Value.ToString(Formatting.None));
             Info = new ConfigInfo { FetchTime = DateTime.UtcNow, LastFetchStatus = LastFetchStatus.Success };
-            Host.Print("[firebase] config fetch: no remote values");
+            Host.Print("[firebase] config fetch: " + (fetched.Count == 0 ? "no remote values" : string.Join(",", fetched.Keys)));
             return Task.CompletedTask;
         }
 
         public static bool ActivateFetched()
         {
-            bool activated = fetched;
-            fetched = false;
+            bool activated = fetched != null;
+            if (activated) foreach (var pair in fetched) values[pair.Key] = pair.Value;
+            fetched = null;
             Host.Print("[firebase] config activate fetched: " + activated);
             return activated;
         }
