@@ -32,8 +32,8 @@ namespace DG
 
             if (string.IsNullOrEmpty(www.error))
             {
-                // Art is blank here, so the downloaded picture is a sprite named after its address.
-                SetPictureWithSprite(type, new Sprite(url));
+                Texture2D texture = www.texture;
+                SetPictureWithSprite(type, Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f)));
             }
         }
     }

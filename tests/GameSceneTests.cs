@@ -8,23 +8,6 @@ public class GameSceneTests : PlayerTest
 {
     static GameData Data { get { return GameData.Instance; } }
 
-    /// <summary>Starts the given level from the main screen and closes its popups; true when it had a tutorial popup.</summary>
-    bool Play(int level, System.Action before = null)
-    {
-        StartAtMain();
-        Data.user.Level = level;
-        if (before != null) before();
-        Do("tap btnStart");
-        Wait(3.5f);
-        Assert.Equal(Define.SCENE_GAME, Host.ActiveScene);
-        bool tutorial = Find("TutorialPopup(Clone)") != null;
-        if (tutorial) Do("tap TutorialPopup(Clone)/btnOk");
-        Wait(0.1f);
-        Do("tap MissionPopup(Clone)/btnOk");
-        Wait(1f);
-        return tutorial;
-    }
-
     void Drag(string cell)
     {
         Do("drag Block(Clone) \"" + cell + "\"");
@@ -101,6 +84,7 @@ public class GameSceneTests : PlayerTest
         FirebaseManager.Instance.TUTORIAL_ADS_FREE_LEVEL = FirebaseManager.Instance.ADS_LAUNCH_TIME_LIMIT = FirebaseManager.Instance.ADS_TIME_LIMIT = 0;
         Do("tap btnNext");
         Wait(4f);
+        Assert.Contains(Server.Requests, r => r.StartsWith("/analytics/log_level {\"userId\":1,\"level\":10,"));
         Assert.True(Printed("[ads] show interstitial " + Define.AdMobInterstitialKey + ": closed"));
         Assert.Equal(Define.SCENE_MAIN, Host.ActiveScene);
         AssertNoErrors();
@@ -193,10 +177,7 @@ public class GameSceneTests : PlayerTest
     [Fact]
     public void EscapeClosesTheNewestPopupElsePauses()
     {
-        StartAtMain();
-        Data.user.Level = 2;
-        Do("tap btnStart");
-        Wait(3.5f);
+        Play(2, keepPopups: true);
         Do("key escape");
         Assert.Null(Find("MissionPopup(Clone)"));
         Assert.Equal(3, Find("blockParent").transform.childCount);

@@ -88,15 +88,17 @@ public class MainSceneTests : PlayerTest
         Do("tap btnFacebook");
         Wait(3f);
         Assert.True(Printed("[firebase] set /users/" + uid + "/gemCount = 101"));
-        Host.Run(() => FirebaseDatabase.DefaultInstance.RootReference.Child("users").Child(uid).Child("gemCount").SetValueAsync(555));
+        Host.Run(() => FirebaseDatabase.DefaultInstance.RootReference.Child("users").Child(uid)
+            .SetRawJsonValueAsync("{\"level\":9,\"gemCount\":555,\"hammerCount\":1,\"refreshCount\":2}"));
         Wait(0.1f);
         Assert.Equal("555", Text("txtGemCount"));
+        Assert.Equal(new[] { 9, 1, 2 }, new[] { User.Level, User.HammerCount, User.RefreshCount });
 
         // The next launch on this device signs in by itself and brings the cloud copy back over lost prefs.
         System.IO.File.Delete(System.IO.Path.Combine(Save, "prefs.json"));
         StartAtMain();
         Assert.True(Printed("[firebase] sign in with facebook.com: user " + uid));
-        Assert.Equal("555", Text("txtGemCount"));
+        Assert.Equal(new[] { "555", "9" }, new[] { Text("txtGemCount"), Text("txtLevel") });
     }
 
     [Fact]

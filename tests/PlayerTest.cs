@@ -40,6 +40,25 @@ public abstract class PlayerTest : IDisposable
         Assert.Equal(Define.SCENE_MAIN, Host.ActiveScene);
     }
 
+    /// <summary>Starts the level from the main screen's start button and, unless kept, closes its tutorial and mission
+    /// popups; true when it had a tutorial popup.</summary>
+    protected bool Play(int level, Action before = null, bool keepPopups = false)
+    {
+        StartAtMain();
+        GameData.Instance.user.Level = level;
+        if (before != null) before();
+        Do("tap btnStart");
+        Wait(3.5f);
+        Assert.Equal(Define.SCENE_GAME, Host.ActiveScene);
+        bool tutorial = Find("TutorialPopup(Clone)") != null;
+        if (keepPopups) return tutorial;
+        if (tutorial) Do("tap TutorialPopup(Clone)/btnOk");
+        Wait(0.1f);
+        Do("tap MissionPopup(Clone)/btnOk");
+        Wait(1f);
+        return tutorial;
+    }
+
     protected string Do(string command) { return Player.Execute(command); }
     protected void Wait(float seconds) { Host.Wait(seconds); }
     protected GameObject Find(string path) { return Player.Find(path); }

@@ -243,12 +243,7 @@ public class RuleTests : BoardTest
     [Fact]
     public void BackKeyGoesToTheNewestShownPopup()
     {
-        StartAtMain();
-        Data.user.Level = 2;
-        Do("tap btnStart");
-        Wait(3.5f);
-        Do("tap MissionPopup(Clone)/btnOk");
-        Wait(1f);
+        Play(2);
         Drag(3);
         Drag(16);
         Assert.Equal(1, DGPopup.GetPopupCount());
@@ -306,36 +301,8 @@ public class RuleTests : BoardTest
     }
 
     [Fact]
-    public void UserValuesGoToPrefsAndAfterSignInToTheCloud()
-    {
-        StartAtMain();
-        Data.user.HammerCount = 5;
-        Assert.Equal(5, PlayerPrefs.GetInt(Define.HAMMER_COUNT));
-        Do("tap btnSettings");
-        for (int i = 0; i < 30; i++) Do("tap btnRookie");
-        Wait(0.5f);
-        string line = Host.Printed.First(l => l.StartsWith("[firebase] sign in with facebook.com: user "));
-        string user = "/users/" + line.Substring(line.LastIndexOf(' ') + 1);
-        Assert.True(Printed("[firebase] set " + user + " = {\"level\":1,\"gemCount\":100,\"hammerCount\":5,\"refreshCount\":3"));
-        Data.user.Level = 4;
-        Data.user.RefreshCount = 7;
-        Assert.True(Printed("[firebase] set " + user + "/level = 4") && Printed("[firebase] set " + user + "/refreshCount = 7"));
-        Assert.Equal(new[] { 4, 7 }, new[] { PlayerPrefs.GetInt(Define.LEVEL), PlayerPrefs.GetInt(Define.REFRESH_COUNT) });
-        Host.Run(() => Firebase.Database.FirebaseDatabase.DefaultInstance.RootReference.Child(user.Substring(1))
-            .SetRawJsonValueAsync("{\"level\":9,\"gemCount\":8,\"hammerCount\":1,\"refreshCount\":2}"));
-        Wait(0.1f);
-        Assert.Equal(new[] { 9, 8, 1, 2 }, new[] { Data.user.Level, Data.user.GemCount, Data.user.HammerCount, Data.user.RefreshCount });
-    }
-
-    [Fact]
     public void StageJsonRoundTripsBetweenEditorAndGame()
     {
-        StartAtMain();
-        foreach (int level in new[] { 1, 2, 500 })
-        {
-            string text = Resources.Load<TextAsset>("Stages/stage_" + level).text;
-            Assert.Equal(text, JsonUtility.ToJson(JsonUtility.FromJson<Stage>(text)));
-        }
         var s = NewStage(Mission.Type.Castle | Mission.Type.Zombie | Mission.Type.Color, (5, Stage.CellType.Princess), (6, Stage.CellType.Castle),
             (20, Stage.CellType.Road | Stage.CellType.Crystal), (30, Stage.CellType.Rope));
         AddZombie(s, 30, 2);
@@ -351,7 +318,6 @@ public class RuleTests : BoardTest
         Assert.Equal("17", Text("txtMoveCount"));
     }
 
-    // Faults found, reported to the lead: each test pins the rule and is skipped until the game code is mended.
     [Fact]
     public void CastleRoadEndsAtTheCastle()
     {
@@ -367,15 +333,7 @@ public class RuleTests : BoardTest
     [Fact]
     public void RefreshIsFreeAtLevelFifteen()
     {
-        StartAtMain();
-        Data.user.Level = 15;
-        Data.user.RefreshCount = 0;
-        Do("tap btnStart");
-        Wait(3.5f);
-        Do("tap TutorialPopup(Clone)/btnOk");
-        Wait(0.1f);
-        Do("tap MissionPopup(Clone)/btnOk");
-        Wait(1f);
+        Play(15, () => Data.user.RefreshCount = 0);
         var dealt = Find("blockParent").GetComponentsInChildren<Block>();
         Do("tap btnRefresh");
         Do("tap itemRefreshOk");

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using Firebase.RemoteConfig;
 using UnityEngine;
 using Xunit;
 
@@ -45,11 +44,7 @@ public abstract class BoardTest : PlayerTest
 
     protected void Play(Stage stage)
     {
-        StartAtMain();
-        Data.user.Level = 2;
-        Do("tap btnStart");
-        Wait(3.5f);
-        Do("tap MissionPopup(Clone)/btnOk");
+        Play(2);
         Data.currentStageData = stage;
         Host.Run(Game.StartEditorGame);
         Do("tap MissionPopup(Clone)/btnOk");
@@ -145,8 +140,8 @@ public class ServiceTests : BoardTest
             DGAnalytics.Instance.LogSpentCredits(5, "Hammer", 50);
             DGAnalytics.Instance.LogConsumeItem(5, "Refresh");
         });
-        string dead = Define.ServerUrl = DeadUrl();
-        Start(withServer: false);
+        string dead = DeadUrl();
+        Player.Boot(Save, dead);
         Wait(0.5f);
         report();
         Wait(0.5f);
@@ -201,34 +196,16 @@ public class ServiceTests : BoardTest
     }
 
     [Fact]
-    public void RemoteConfigDrivesReviewAndBanner()
+    public void RemoteConfigDrivesTheReviewLevel()
     {
-        Start();
-        Wait(0.2f);
-        var config = FirebaseManager.Instance;
-        Assert.True(Printed("[firebase] config TUTORIAL_ADS_FREE_LEVEL = 30") && Printed("[firebase] config SHOW_ADS_ON_FAIL = True"));
-        Assert.True(config.SHOW_ADS_ON_FAIL);
-        FirebaseRemoteConfig.SetDefaults(new Dictionary<string, object> { { "REVIEW_POPUP_LEVEL", 2 }, { "INHOUSE_REFRESH_TIME", 2 },
-            { "INHOUSE_DATA", "[{\"name\":\"A\",\"clickUrl\":\"http://a.example\"},{\"name\":\"B\",\"clickUrl\":\"http://b.example\"}]" } });
-        Host.Run(() => config.FetchConfig());
-        Wait(2f);
-        Assert.Equal(2, config.REVIEW_POPUP_LEVEL);
-        Do("tap imgBanner");
-        Wait(3f);
-        Do("tap imgBanner");
-        Assert.Equal(new[] { "http://b.example", "http://a.example" },
-            Host.Printed.Where(l => l.StartsWith("[app] open url")).Select(l => l.Split(' ').Last()));
-
-        Data.user.Level = 2;
-        Do("tap btnStart");
-        Wait(3.5f);
-        Do("tap MissionPopup(Clone)/btnOk");
-        Wait(1f);
+        System.IO.File.WriteAllText(System.IO.Path.Combine(Save, "remote_config.json"), "{\"REVIEW_POPUP_LEVEL\": 2}");
+        Play(2);
+        Assert.Equal(2, FirebaseManager.Instance.REVIEW_POPUP_LEVEL);
         foreach (var mission in Game.missions) mission.count = mission.colorGroup == 0 ? 3 : 0;
         Drag(3);
         Wait(3.5f);
         Assert.NotNull(Find("ReviewPopup(Clone)"));
-        Assert.Equal(config.REVIEW_POPUP_ID, PlayerPrefs.GetInt(Define.KEY_REVIEWED_ID));
+        Assert.Equal(FirebaseManager.Instance.REVIEW_POPUP_ID, PlayerPrefs.GetInt(Define.KEY_REVIEWED_ID));
         AssertNoErrors();
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the engine's built-in components and assets the scripts touch: Camera, Canvas,
 // CanvasGroup, AudioSource (volume and play state; no sound), ParticleSystem and its renderer,
-// Material, Sprite, Animator (states per layer; builder-set state events sent by SendMessage) and
-// GUI.Label (collected for the player's show command).
+// Material, Sprite, Texture2D, Animator (states per layer; builder-set state events sent by
+// SendMessage) and GUI.Label (collected for the player's show command).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -63,6 +63,14 @@ namespace UnityEngine
     {
         public Vector2 size = new Vector2(100, 100);
         public Sprite(string name) { this.name = name; }
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite(texture.name) { size = new Vector2(rect.width, rect.height) }; }
+    }
+
+    /// <summary>A blank placeholder texture: downloaded pictures are not decoded.</summary>
+    public sealed class Texture2D : Object
+    {
+        public int width { get { return 100; } }
+        public int height { get { return 100; } }
     }
 
     public sealed class Animator : Behaviour

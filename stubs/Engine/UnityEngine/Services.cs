@@ -121,6 +121,7 @@ namespace UnityEngine
         public string url { get; private set; }
         public string text { get; private set; } = "";
         public string error { get; private set; }
+        public Texture2D texture { get { return new Texture2D { name = url }; } }
         public bool isDone { get { return done; } }
         public override bool keepWaiting { get { return !done; } }
 
