@@ -1,5 +1,5 @@
 /*
- * Sells the game's products through the store. SetupIap registers the products once. A completed
+ * Sells the game's products through the store. SetupIap registers the products. A completed
  * purchase, or each restored one, has its receipt checked by the game server, and the server's
  * reply goes to the caller; a purchase that does not complete calls back (false, null).
  */
@@ -10,15 +10,9 @@ using UnityEngine.Purchasing;
 
 public class StoreManager : DGSingleton<StoreManager>
 {
-	private bool isSetup = false;
-
 	public void SetupIap(string publicKey, List<string> consumables, List<string> nonConsumables)
 	{
-		if (!isSetup)
-		{
-			BillingClient.Connect(consumables, nonConsumables);
-			isSetup = true;
-		}
+		BillingClient.Connect(consumables, nonConsumables);
 	}
 
 	public string GetLocalizedPrice(string productId)

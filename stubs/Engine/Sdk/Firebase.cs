@@ -198,7 +198,7 @@ namespace Firebase.Database
 
 namespace Firebase.RemoteConfig
 {
-    public enum LastFetchStatus { Success, Failure, Pending }
+    public enum LastFetchStatus { Success, Pending }
 
     public sealed class ConfigInfo
     {

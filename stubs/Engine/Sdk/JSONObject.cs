@@ -1,19 +1,19 @@
 // Stand-in for the JSONObject library (global JSONObject class) over Newtonsoft.Json: a node of parsed or
-// built JSON; text that is not JSON gives a NULL node.
+// built JSON; text that is not JSON gives an empty node.
 using System;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 public class JSONObject
 {
-    public enum Type { NULL, STRING, NUMBER, OBJECT, ARRAY, BOOL, BAKED }
+    public enum Type { OBJECT }
 
     static readonly JsonSerializerSettings settings = new JsonSerializerSettings { DateParseHandling = DateParseHandling.None };
     JToken token;
     public float n;
     public string str;
 
-    public JSONObject(Type t) { token = t == Type.OBJECT ? new JObject() : t == Type.ARRAY ? (JToken)new JArray() : null; }
+    public JSONObject(Type t) { token = new JObject(); }
 
     public JSONObject(string json)
     {

@@ -10,7 +10,7 @@ using UnityEngine;
 
 namespace Assets.SimpleAndroidNotifications
 {
-    public enum NotificationIcon { Bell, Crown, Heart, Star }
+    public enum NotificationIcon { Bell, Crown }
 
     public static class NotificationManager
     {
@@ -36,7 +36,7 @@ namespace Assets.SimpleAndroidNotifications
 
 public class OneSignal
 {
-    public enum OSInFocusDisplayOption { None, InAppAlert, Notification }
+    public enum OSInFocusDisplayOption { None }
 
     public delegate void IdsAvailableCallback(string playerID, string pushToken);
 

@@ -49,7 +49,7 @@ namespace UnityEngine.EventSystems
         void OnDisable() { if (current == this) current = null; }
     }
 
-    public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick, Drag, Drop }
+    public enum EventTriggerType { PointerDown, PointerUp, PointerClick, Drag }
 
     public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler, IDragHandler
     {

@@ -8,7 +8,6 @@ using System.Reflection;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
     [Serializable]
@@ -75,15 +74,9 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
-        readonly List<UnityAction> listeners = new List<UnityAction>();
-
-        public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
-
         public void Invoke()
         {
             InvokePersistent(new object[0]);
-            foreach (var l in listeners.ToArray()) Host.Guard(() => l());
         }
     }
 
@@ -93,7 +86,6 @@ namespace UnityEngine.Events
         readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
 
         public void Invoke(T0 arg0)
         {

@@ -67,8 +67,6 @@ namespace UnityEngine
         internal bool m_Kept;
         readonly Transform m_Transform;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -160,8 +158,6 @@ namespace UnityEngine
         public Transform transform { get { return m_GameObject.transform; } }
         public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
     }
 
     public class Behaviour : Component
@@ -202,11 +198,6 @@ namespace UnityEngine
         {
             foreach (var c in Host.Coroutines.Where(c => c.owner == this && c.name == methodName).ToArray()) c.Stop();
         }
-
-        public void StopAllCoroutines()
-        {
-            foreach (var c in Host.Coroutines.Where(c => c.owner == this).ToArray()) c.Stop();
-        }
     }
 
     public class Transform : Component, IEnumerable
@@ -235,7 +226,6 @@ namespace UnityEngine
         public bool IsChildOf(Transform other) { return this == other || (m_Parent != null && m_Parent.IsChildOf(other)); }
         public int childCount { get { return m_Children.Count; } }
         public Transform GetChild(int index) { return m_Children[index]; }
-        public int GetSiblingIndex() { return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this); }
 
         public void SetSiblingIndex(int index)
         {

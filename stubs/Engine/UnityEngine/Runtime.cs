@@ -25,11 +25,10 @@ namespace UnityEngine
     {
         public static float time { get { return (float)Host.Now; } }
         public static float deltaTime { get { return Host.FrameTime; } }
-        public static int frameCount { get { return Host.Frames; } }
     }
 
-    public enum RuntimePlatform { OSXEditor, WindowsEditor, IPhonePlayer, Android }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum RuntimePlatform { IPhonePlayer, Android }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
     public enum SystemLanguage { English }
 
     public static class Application
@@ -87,7 +86,7 @@ namespace UnityEngine
         }
     }
 
-    public enum KeyCode { None, Escape, Space, Return }
+    public enum KeyCode { None, Escape }
 
     public static class Input
     {

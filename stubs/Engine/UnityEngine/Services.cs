@@ -113,7 +113,7 @@ namespace UnityEngine
         public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
     }
 
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         static readonly HttpClient client = new HttpClient();
         volatile bool done;
@@ -143,6 +143,5 @@ namespace UnityEngine
             Host.Pending.Add(new KeyValuePair<Task, DateTime>(answered, DateTime.UtcNow.AddSeconds(2)));
         }
 
-        public void Dispose() { }
     }
 }
