@@ -111,7 +111,8 @@ namespace frame8.ScrollRectItemsAdapter.Util.GridView
                     holders[i].CollectViews();
                 }
                 Vector2 cell = Cell, area = parameters.content.sizeDelta;
-                holders[i].root.localPosition = new Vector3((i % Columns + 0.5f) * cell.x - area.x / 2, area.y / 2 - (i / Columns + 0.5f) * cell.y, 0);
+                int columns = Columns;
+                holders[i].root.localPosition = new Vector3((i % columns + 0.5f) * cell.x - area.x / 2, area.y / 2 - (i / columns + 0.5f) * cell.y, 0);
                 holders[i].itemIndex = start + i;
                 UpdateCellViewsHolder(holders[i]);
             }
