@@ -49,7 +49,7 @@ public class BlockLine : MonoBehaviour
         DOVirtual.DelayedCall(delay, () =>
         {
             lastColorGroup = -1;
-            if(delay > 0)
+            if(delay > 0 && !isActiveBlock)
             {
                 imgBlock.gameObject.SetActive(false);
             }

@@ -107,7 +107,7 @@ public class Define
 
     public static string ACHIEVEMENT_LEVEL_700 = "CgkI0NjNsZUSEAIQCg";
 
-    public static string ACHIEVEMENT_LEVEL_800 = "CgkI0NjNsZUSEAIQCQ";
+    public static string ACHIEVEMENT_LEVEL_800 = "CgkI0NjNsZUSEAIQCw";
 
     public static string ACHIEVEMENT_LEVEL_900 = "CgkI0NjNsZUSEAIQDA";
 

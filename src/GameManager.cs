@@ -892,10 +892,7 @@ public class GameManager : MonoBehaviour
 									float distance = Vector3.Distance(cell.transform.localPosition, cellPoint.transform.localPosition);
 									float delayValue = 2f + distance * 0.0008f;
 
-									if (k == DGSingleton<GameData>.Instance.board.cells.Count - 1)
-									{
-										clearDelay = Mathf.Max(clearDelay, delayValue);
-									}
+									clearDelay = Mathf.Max(clearDelay, delayValue);
 
 									if (cellPoint.IsFrozen)
 									{
@@ -985,7 +982,7 @@ public class GameManager : MonoBehaviour
 
 			if (i == jailCells.Count - 1)
 			{
-				DOVirtual.DelayedCall(i * 0.8f, () =>
+				DOVirtual.DelayedCall((i + 1) * 0.8f, () =>
 				{
 					touchLockBottom.SetActive(false);
 				});
@@ -1009,7 +1006,7 @@ public class GameManager : MonoBehaviour
 
 			if (i == freezeCells.Count - 1)
 			{
-				DOVirtual.DelayedCall(i * 0.2f, () =>
+				DOVirtual.DelayedCall((i + 1) * 0.2f, () =>
 				{
 					touchLockBottom.SetActive(false);
 				});

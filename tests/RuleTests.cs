@@ -152,8 +152,10 @@ public class RuleTests : BoardTest
         Assert.False(C(30).HasFlat || C(60).HasCrystal);
         Assert.Equal(1, C(45).GetZombieHP());
         Assert.Equal(1, Zombies());
+        Line(52, 2); // placed before the fire reaches it
         Wait(2.5f);
-        Assert.Equal(new[] { 0, 0, 1 }, new[] { Lines(37), Lines(52), Lines(33) });
+        Assert.Equal(new[] { 0, 1, 1 }, new[] { Lines(37), Lines(52), Lines(33) });
+        Assert.True(C(52).blockLines[2].imgBlock.gameObject.activeSelf);
         AssertNoErrors();
     }
 
