@@ -130,8 +130,8 @@ public class EditorUI : MonoBehaviour {
 
 			DGSingleton<Indicator>.Instance.Hide();
 
+			bool isStageLoaded = false;
 			if (response != null) {
-				bool isStageLoaded = false;
 				JSONObject json = new JSONObject (response.text);
 				if (json != null) {
 					if (json.HasField("result_packet") && json["result_packet"]["status"].n == 0 
@@ -163,12 +163,12 @@ public class EditorUI : MonoBehaviour {
 						ShowEditorMessage ("Map Loaded :)");
 					} 
 				}
-
-				if (!isStageLoaded) {
-					DGSingleton<GameData>.Instance.currentStageData = new Stage ();
-				}
-				GenerateBoard (false);
 			}
+
+			if (!isStageLoaded) {
+				DGSingleton<GameData>.Instance.currentStageData = new Stage ();
+			}
+			GenerateBoard (false);
 
 		}, 10.0f);
 	}
@@ -569,7 +569,9 @@ public class EditorUI : MonoBehaviour {
 	}
 
 	public void OnMoveCountChanged(string str) {
-		int v = int.Parse (str);
+		int v;
+		if (!int.TryParse (str, out v))
+			return;
 		DGSingleton<GameData>.Instance.currentStageData.move = v;
 	}
 
@@ -799,6 +801,10 @@ public class EditorUI : MonoBehaviour {
 				}
 			} 
 		}
+		if (!cell.HasZombie)
+			DGSingleton<GameData>.Instance.currentStageData.zombie.RemoveAll (z => z.index == cell.Index);
+		if (!cell.HasColorJail)
+			DGSingleton<GameData>.Instance.currentStageData.jail.RemoveAll (j => j.index == cell.Index);
 		DGSingleton<GameData>.Instance.currentStageData.cells[cell.Index] = (int)cell.GetCellType ();
 	}
 }

@@ -58,6 +58,10 @@ public class EditorSceneTests : PlayerTest
         Assert.NotNull(Find("Cell 2").GetComponentsInChildren<Transform>().FirstOrDefault(c => c.name == "imgBlock"));
         Assert.Equal("8:1 9:2", string.Join(" ", Stage.zombie.Select(z => z.index + ":" + z.hp)));
         Assert.Equal("15:3:True", string.Join(" ", Stage.jail.Select(j => j.index + ":" + j.count + ":" + j.isPrincess)));
+        // Hiding or locking a cell takes its zombie or jail off the stage.
+        foreach (var tool in new[] { "hidden", "Cell 8", "locked", "Cell 15" }) Do("tap \"" + tool + "\"");
+        Assert.Equal("9:2", string.Join(" ", Stage.zombie.Select(z => z.index + ":" + z.hp)));
+        Assert.Empty(Stage.jail);
 
         Assert.Null(Find("targetColor0"));
         Tap("tgColor");
