@@ -2,6 +2,7 @@ using DG;
 using Firebase;
 using Firebase.Auth;
 using Firebase.Database;
+using Firebase.Extensions;
 using Firebase.RemoteConfig;
 using System;
 using System.Collections;
@@ -53,7 +54,7 @@ public class FirebaseManager : DGSingleton<FirebaseManager>
         }
         if (task.IsFaulted)
         {
-            throw task.Exception;
+            Debug.LogError(task.Exception);
         }
     }
 
@@ -66,7 +67,7 @@ public class FirebaseManager : DGSingleton<FirebaseManager>
             FirebaseAuth auth = FirebaseAuth.DefaultInstance;
             Credential credential = FacebookAuthProvider.GetCredential(accessToken);
 
-            auth.SignInWithCredentialAsync(credential).ContinueWith(task =>
+            auth.SignInWithCredentialAsync(credential).ContinueWithOnMainThread(task =>
             {
                 if (task.IsCanceled)
                 {
@@ -179,6 +180,12 @@ public class FirebaseManager : DGSingleton<FirebaseManager>
 
             yield return WaitTask(readTask);
 
+            if (readTask.IsFaulted)
+            {
+                Indicator.Instance.Hide();
+                yield break;
+            }
+
             if (readTask.IsCompleted && readTask.Result.Value != null)
             {
                 DG.DGSingleton<GameData>.Instance.user = JsonUtility.FromJson<User>(readTask.Result.GetRawJsonValue());
@@ -205,7 +212,11 @@ public class FirebaseManager : DGSingleton<FirebaseManager>
         {
             dataUser.Child(Define.LEVEL).SetValueAsync(level).ContinueWith(t =>
             {
-                if (t.IsCompleted)
+                if (t.IsFaulted)
+                {
+                    UnityEngine.Debug.LogError(t.Exception);
+                }
+                else if (t.IsCompleted)
                 {
                     UnityEngine.Debug.Log("User Level Saved!");
                 }
@@ -219,7 +230,11 @@ public class FirebaseManager : DGSingleton<FirebaseManager>
         {
             dataUser.Child(Define.GEM_COUNT).SetValueAsync(count).ContinueWith(t =>
             {
-                if (t.IsCompleted)
+                if (t.IsFaulted)
+                {
+                    UnityEngine.Debug.LogError(t.Exception);
+                }
+                else if (t.IsCompleted)
                 {
                     UnityEngine.Debug.Log("Gem Count Saved");
                 }
@@ -233,7 +248,11 @@ public class FirebaseManager : DGSingleton<FirebaseManager>
         {
             dataUser.Child(Define.HAMMER_COUNT).SetValueAsync(count).ContinueWith(t =>
             {
-                if (t.IsCompleted)
+                if (t.IsFaulted)
+                {
+                    UnityEngine.Debug.LogError(t.Exception);
+                }
+                else if (t.IsCompleted)
                 {
                     UnityEngine.Debug.Log("Hammer Count Saved");
                 }
@@ -247,7 +266,11 @@ public class FirebaseManager : DGSingleton<FirebaseManager>
         {
             dataUser.Child(Define.REFRESH_COUNT).SetValueAsync(count).ContinueWith(t =>
             {
-                if (t.IsCompleted)
+                if (t.IsFaulted)
+                {
+                    UnityEngine.Debug.LogError(t.Exception);
+                }
+                else if (t.IsCompleted)
                 {
                     UnityEngine.Debug.Log("Refresh Count Saved");
                 }

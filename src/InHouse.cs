@@ -16,7 +16,7 @@ public class InHouse : MonoBehaviour
 
     int timer = 0;
 
-    int index = 0;
+    int index = -1;
 
     void OnEnable()
     {
@@ -67,12 +67,16 @@ public class InHouse : MonoBehaviour
 
         yield return new WaitForSeconds(1.0f);
 
-        StartCoroutine(_bannerTimer());
+        StartCoroutine("_bannerTimer");
     }
 
     void ChangeBanner()
     {
         timer = 0;
+        if (banners.Count == 0)
+        {
+            return;
+        }
         index++;
 
         if (index >= banners.Count)

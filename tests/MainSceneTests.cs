@@ -152,8 +152,8 @@ public class MainSceneTests : PlayerTest
         Do("tap imgBanner");
         Wait(DGSingleton<FirebaseManager>.Instance.INHOUSE_REFRESH_TIME + 1);
         Do("tap imgBanner");
+        Assert.True(Printed("[app] open url http://onelink.to/bingobay"));
         Assert.True(Printed("[app] open url http://onelink.to/starlink"));
-        Assert.True(Printed("[app] open url http://onelink.to/cubylink"));
         AssertNoErrors();
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for the Firebase Unity SDK (Firebase, .Analytics, .Auth, .Database, .RemoteConfig): nothing is
+// Stand-in for the Firebase Unity SDK (Firebase, .Analytics, .Auth, .Database, .Extensions, .RemoteConfig): nothing is
 // sent; analytics print, sign-in gives a local user whose uid follows from the Facebook token, the
 // database is a JSON tree kept in firebase_database.json and remote config fetches the values published
 // in remote_config.json (a name-to-value object; without it the defaults stand), both in
@@ -192,6 +192,18 @@ namespace Firebase.Database
         internal static void Raise(Query query, EventHandler<ValueChangedEventArgs> handler)
         {
             Host.After(0, () => handler(query, new ValueChangedEventArgs { Snapshot = Read(query.path) }));
+        }
+    }
+}
+
+namespace Firebase.Extensions
+{
+    public static class TaskExtension
+    {
+        /// <summary>The continuation runs on the main loop, between frames.</summary>
+        public static Task ContinueWithOnMainThread<T>(this Task<T> task, Action<Task<T>> continuation)
+        {
+            return task.ContinueWith(continuation, Host.MainLoop);
         }
     }
 }

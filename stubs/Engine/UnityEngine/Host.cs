@@ -37,6 +37,7 @@ namespace UnityEngine
         static string pendingScene;
         static int building;
         static readonly MainLoopScheduler scheduler = new MainLoopScheduler();
+        internal static TaskScheduler MainLoop { get { return scheduler; } }
         static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 
         public static void Print(string line)
