@@ -95,7 +95,7 @@ public class Block : MonoBehaviour, IPointerDownHandler, IDragHandler, IPointerU
         Vector2 localPosition;
         RectTransformUtility.ScreenPointToLocalPointInRectangle(transform.parent.GetComponent<RectTransform>(), eventData.position, Camera.main, out localPosition);
         localPosition -= dragOffset;
-        rectTransform.anchoredPosition = new Vector2(localPosition.x, localPosition.y) + new Vector2(0,100);
+        rectTransform.anchoredPosition = localPosition + new Vector2(0,100);
     }
 
     public void OnPointerUp(PointerEventData eventData)

@@ -199,7 +199,7 @@ public class EditorUI : MonoBehaviour {
 			inputHard.text = Instance.stageLists [DGSingleton<GameData>.Instance.stage].hard.ToString ();
 		}
 
-		GameObject obj = GameObject.Instantiate (DGSingleton<PrefabPool>.Instance.PREFAB_BOARD, GameManager.Instance.boardParent) as GameObject;
+		GameObject obj = GameObject.Instantiate (DGSingleton<PrefabPool>.Instance.PREFAB_BOARD, GameManager.Instance.boardParent);
 		obj.transform.localPosition = Vector3.zero;
 		obj.transform.localScale = Vector3.one;
 

@@ -11,8 +11,6 @@ public class FailedPopup : DGPopup
     public Animator animZombie;
     private int zombieTapCount;
 
-    static System.Action<bool> zi;
-
     public override void Start()
     {
         base.Start();

@@ -82,7 +82,7 @@ public class GameManager : MonoBehaviour
 		//SFX
 		DGSingleton<SFXManager>.Instance.PlayEffect("Start");
 
-		GameObject objBoard = GameObject.Instantiate(DGSingleton<PrefabPool>.Instance.PREFAB_BOARD, boardParent) as GameObject;
+		GameObject objBoard = GameObject.Instantiate(DGSingleton<PrefabPool>.Instance.PREFAB_BOARD, boardParent);
 		objBoard.transform.localPosition = Vector3.zero;
 		objBoard.transform.localScale = Vector3.one;
 
@@ -382,7 +382,7 @@ public class GameManager : MonoBehaviour
 				}
 			}
 
-			GameObject objBlock = GameObject.Instantiate(DGSingleton<PrefabPool>.Instance.PREFAB_BLOCK, blockParent) as GameObject;
+			GameObject objBlock = GameObject.Instantiate(DGSingleton<PrefabPool>.Instance.PREFAB_BLOCK, blockParent);
 			objBlock.transform.localPosition = new Vector3((t - 1) * 150f, 0f);
 			objBlock.transform.localScale = Vector3.one;
 
@@ -427,7 +427,7 @@ public class GameManager : MonoBehaviour
 			{
 				if (stage.mission.colorTarget[i] > 0)
 				{
-					GameObject obj = GameObject.Instantiate(DGSingleton<PrefabPool>.Instance.PREFAB_MISSION_OBJECT, missionParent) as GameObject;
+					GameObject obj = GameObject.Instantiate(DGSingleton<PrefabPool>.Instance.PREFAB_MISSION_OBJECT, missionParent);
 					MissionObject mission = obj.GetComponent<MissionObject>();
 					mission.BuildColor(i, stage.mission.colorTarget[i]);
 					missions.Add(mission);
@@ -447,7 +447,7 @@ public class GameManager : MonoBehaviour
 				}
 			}
 
-			GameObject obj = GameObject.Instantiate(DGSingleton<PrefabPool>.Instance.PREFAB_MISSION_OBJECT, missionParent) as GameObject;
+			GameObject obj = GameObject.Instantiate(DGSingleton<PrefabPool>.Instance.PREFAB_MISSION_OBJECT, missionParent);
 			MissionObject mission = obj.GetComponent<MissionObject>();
 			mission.Build(Mission.Type.ColorJail, count);
 			missions.Add(mission);
@@ -475,7 +475,7 @@ public class GameManager : MonoBehaviour
 				}
 			}
 
-			GameObject obj = GameObject.Instantiate(DGSingleton<PrefabPool>.Instance.PREFAB_MISSION_OBJECT, missionParent) as GameObject;
+			GameObject obj = GameObject.Instantiate(DGSingleton<PrefabPool>.Instance.PREFAB_MISSION_OBJECT, missionParent);
 			MissionObject mission = obj.GetComponent<MissionObject>();
 			mission.Build(Mission.Type.Castle, count);
 			missions.Add(mission);
@@ -493,7 +493,7 @@ public class GameManager : MonoBehaviour
 				}
 			}
 
-			GameObject obj = GameObject.Instantiate(DGSingleton<PrefabPool>.Instance.PREFAB_MISSION_OBJECT, missionParent) as GameObject;
+			GameObject obj = GameObject.Instantiate(DGSingleton<PrefabPool>.Instance.PREFAB_MISSION_OBJECT, missionParent);
 			MissionObject mission = obj.GetComponent<MissionObject>();
 			mission.Build(Mission.Type.Zombie, count);
 			missions.Add(mission);
@@ -518,7 +518,7 @@ public class GameManager : MonoBehaviour
 				}
 			}
 
-			GameObject obj = GameObject.Instantiate(DGSingleton<PrefabPool>.Instance.PREFAB_MISSION_OBJECT, missionParent) as GameObject;
+			GameObject obj = GameObject.Instantiate(DGSingleton<PrefabPool>.Instance.PREFAB_MISSION_OBJECT, missionParent);
 			MissionObject mission = obj.GetComponent<MissionObject>();
 			mission.Build(Mission.Type.Princess, count);
 			missions.Add(mission);
@@ -1488,7 +1488,7 @@ public class GameManager : MonoBehaviour
 
 				DOVirtual.DelayedCall(0.9f, () => 
 				{
-					GameObject obj = GameObject.Instantiate(DGSingleton<PrefabPool>.Instance.PREFAB_PARTICLE_BEAM_TRAIL, DGSingleton<GameData>.Instance.board.transform) as GameObject;
+					GameObject obj = GameObject.Instantiate(DGSingleton<PrefabPool>.Instance.PREFAB_PARTICLE_BEAM_TRAIL, DGSingleton<GameData>.Instance.board.transform);
 					obj.transform.localPosition = cell.transform.localPosition;
 					obj.transform.DOLocalMove(target.transform.localPosition, 0.2f);
 				});
@@ -1514,7 +1514,7 @@ public class GameManager : MonoBehaviour
 
 				DOVirtual.DelayedCall(0.9f, () =>
 				{
-					GameObject obj = GameObject.Instantiate(DGSingleton<PrefabPool>.Instance.PREFAB_PARTICLE_BEAM_TRAIL, DGSingleton<GameData>.Instance.board.transform) as GameObject;
+					GameObject obj = GameObject.Instantiate(DGSingleton<PrefabPool>.Instance.PREFAB_PARTICLE_BEAM_TRAIL, DGSingleton<GameData>.Instance.board.transform);
 					obj.transform.localPosition = cell.transform.localPosition;
 					obj.transform.DOLocalMove(target.transform.localPosition, 0.2f);
 				});
@@ -1550,7 +1550,7 @@ public class GameManager : MonoBehaviour
 				});
 			}
 
-			GameObject obj = GameObject.Instantiate(DGSingleton<PrefabPool>.Instance.PREFAB_PARTICLE_BEAM, DGSingleton<GameData>.Instance.board.transform) as GameObject;
+			GameObject obj = GameObject.Instantiate(DGSingleton<PrefabPool>.Instance.PREFAB_PARTICLE_BEAM, DGSingleton<GameData>.Instance.board.transform);
 
 			ParticleSystemRenderer particle = obj.transform.Find("FireBlue").GetComponent<ParticleSystemRenderer>();
 			particle.material = DGSingleton<SpritePool>.Instance.matBeam[matchedLines[0].lastColorGroup];
@@ -1742,7 +1742,7 @@ public class GameManager : MonoBehaviour
 			clearDelay = Mathf.Max(clearDelay, (missionAnimCount * 0.2f) + delay);
 			yield return new WaitForSeconds((missionAnimCount * 0.2f) + delay);
 
-			GameObject objMission = GameObject.Instantiate(mission.imgMission.gameObject, blockParent) as GameObject;
+			GameObject objMission = GameObject.Instantiate(mission.imgMission.gameObject, blockParent);
 			objMission.transform.position = pos;
 
 			objMission.transform.DOScale(2.5f, 0.2f).SetDelay(0.2f).OnComplete(() => 
@@ -1905,7 +1905,6 @@ public class GameManager : MonoBehaviour
 	private List<BlockLine> CheckTopLeftToBottomRight(int colorGroup, Cell cell)
 	{
 		List<BlockLine> blocks = new List<BlockLine>();
-		int index = cell.Index;
 
 		blocks.AddRange(CheckTopLeft(colorGroup, cell));
 		blocks.AddRange(CheckBottomRight(colorGroup, cell));
@@ -1916,7 +1915,6 @@ public class GameManager : MonoBehaviour
 	private List<BlockLine> CheckTopLeft(int colorGroup, Cell cell)
 	{
 		List<BlockLine> blocks = new List<BlockLine>();
-		int index = cell.Index;
 		Cell nextCell = cell;
 
 		while (nextCell != null)
@@ -1948,7 +1946,6 @@ public class GameManager : MonoBehaviour
 	private List<BlockLine> CheckBottomRight(int colorGroup, Cell cell)
 	{
 		List<BlockLine> blocks = new List<BlockLine>();
-		int index = cell.Index;
 		Cell nextCell = cell;
 
 		while (nextCell != null)
@@ -1980,7 +1977,6 @@ public class GameManager : MonoBehaviour
 	private List<BlockLine> CheckTopRightToBottomLeft(int colorGroup, Cell cell)
 	{
 		List<BlockLine> blocks = new List<BlockLine>();
-		int index = cell.Index;
 
 		blocks.AddRange(CheckTopRight(colorGroup, cell));
 		blocks.AddRange(CheckBottomLeft(colorGroup, cell));
@@ -1991,7 +1987,6 @@ public class GameManager : MonoBehaviour
 	private List<BlockLine> CheckTopRight(int colorGroup, Cell cell)
 	{
 		List<BlockLine> blocks = new List<BlockLine>();
-		int index = cell.Index;
 		Cell nextCell = cell;
 
 		while (nextCell != null)
@@ -2023,7 +2018,6 @@ public class GameManager : MonoBehaviour
 	private List<BlockLine> CheckBottomLeft(int colorGroup, Cell cell)
 	{
 		List<BlockLine> blocks = new List<BlockLine>();
-		int index = cell.Index;
 		Cell nextCell = cell;
 
 		while (nextCell != null)

@@ -244,8 +244,7 @@ public class GameScene : MonoBehaviour
 
         if (!string.IsNullOrEmpty(jsonText))
         {
-            Stage stageData = JsonUtility.FromJson<Stage>(jsonText);
-            return stageData;
+            return JsonUtility.FromJson<Stage>(jsonText);
         }
         return null;
     }

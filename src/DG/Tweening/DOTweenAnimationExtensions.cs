@@ -7,6 +7,6 @@ namespace DG.Tweening
 {
     public static class DOTweenAnimationExtensions
     {
-        public static bool IsSameOrSubclassOf<T>(this Component t) { return (Component)t is T; }
+        public static bool IsSameOrSubclassOf<T>(this Component t) { return t is T; }
     }
 }
