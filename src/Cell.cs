@@ -914,27 +914,27 @@ public class Cell : MonoBehaviour
     {
         if (DGSingleton<GameData>.Instance.currentScreen == GameData.GameScreen.Editor)
         {
-            PointerEventData clickedCell = (PointerEventData)eventData;
+            PointerEventData pointerData = (PointerEventData)eventData;
             Vector2 localEventPosition;
-            RectTransformUtility.ScreenPointToLocalPointInRectangle(GetComponent<RectTransform>(), clickedCell.position, Camera.main, out localEventPosition);
+            RectTransformUtility.ScreenPointToLocalPointInRectangle(GetComponent<RectTransform>(), pointerData.position, Camera.main, out localEventPosition);
 
-            if (clickedCell.pointerCurrentRaycast.gameObject == null)
+            if (pointerData.pointerCurrentRaycast.gameObject == null)
             {
                 return;
             }
 
-            if (clickedCell.pointerCurrentRaycast.gameObject == lastDrag)
+            if (pointerData.pointerCurrentRaycast.gameObject == lastDrag)
             {
                 return;
             }
 
-            Cell cell = clickedCell.pointerCurrentRaycast.gameObject.GetComponent<Cell>();
+            Cell cell = pointerData.pointerCurrentRaycast.gameObject.GetComponent<Cell>();
             if (cell == null)
             {
                 return;
             }
 
-            lastDrag = clickedCell.pointerCurrentRaycast.gameObject;
+            lastDrag = pointerData.pointerCurrentRaycast.gameObject;
             EditorUI.Instance.OnCellClicked(cell);
         }
         else if (GameScene.Instance != null)

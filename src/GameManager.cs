@@ -353,14 +353,14 @@ public class GameManager : MonoBehaviour
 							{
 								if (allColors[index - 1] == allColors[index])
 								{
-									List<int> prevColor = new List<int>();
+									List<int> otherColors = new List<int>();
 									for (int j = 0; j < DGSingleton<GameData>.Instance.currentStageData.colorMax; j++)
 									{
-										prevColor.Add(j);
+										otherColors.Add(j);
 									}
-									prevColor.Remove(allColors[index]);
-									DGMisc.Shuffle(prevColor);
-									allColors[index] = prevColor[0];
+									otherColors.Remove(allColors[index]);
+									DGMisc.Shuffle(otherColors);
+									allColors[index] = otherColors[0];
 								}
 							}
 

@@ -451,10 +451,10 @@ public class GameScene : MonoBehaviour
     {
         if (DGSingleton<GameData>.Instance.user.RefreshCount > 0 || DGSingleton<GameData>.Instance.stage == 15)
         {
-            CommonPopup itemHamer = uiPopup.gameObject.GetComponentInChildren<CommonPopup>();
-            if (itemHamer != null)
+            CommonPopup itemRefresh = uiPopup.gameObject.GetComponentInChildren<CommonPopup>();
+            if (itemRefresh != null)
             {
-                itemHamer.Close();
+                itemRefresh.Close();
             }
 
             GameManager.Instance.GenerateBlocks(1f);

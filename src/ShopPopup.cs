@@ -438,7 +438,7 @@ public class ShopPopup : DGPopup
 
                             int gemCount = 0;
                             int hammerCount = 0;
-                            int rotateCount = 0;
+                            int refreshCount = 0;
 
                             if (productId.CompareTo(Define.IAP_Gem_1) == 0)
                             {
@@ -468,42 +468,42 @@ public class ShopPopup : DGPopup
                             {
                                 gemCount += 100;
                                 hammerCount += 1;
-                                rotateCount += 1;
+                                refreshCount += 1;
                                 objBundle1.SetActive(false);
                             }
                             else if (productId.CompareTo(Define.IAP_Bundle_7) == 0)
                             {
                                 gemCount += 500;
                                 hammerCount += 3;
-                                rotateCount += 3;
+                                refreshCount += 3;
                                 objBundle7.SetActive(false);
                             }
                             else if (productId.CompareTo(Define.IAP_Bundle_15) == 0)
                             {
                                 gemCount += 1300;
                                 hammerCount += 5;
-                                rotateCount += 5;
+                                refreshCount += 5;
                                 objBundle15.SetActive(false);
                             }
                             else if (productId.CompareTo(Define.IAP_Bundle_30) == 0)
                             {
                                 gemCount += 3000;
                                 hammerCount += 8;
-                                rotateCount += 8;
+                                refreshCount += 8;
                                 objBundle30.SetActive(false);
                             }
                             else if (productId.CompareTo(Define.IAP_Bundle_50) == 0)
                             {
                                 gemCount += 5000;
                                 hammerCount += 15;
-                                rotateCount += 15;
+                                refreshCount += 15;
                                 objBundle50.SetActive(false);
                             }
                             else if (productId.CompareTo(Define.IAP_Bundle_100) == 0)
                             {
                                 gemCount += 10000;
                                 hammerCount += 40;
-                                rotateCount += 40;
+                                refreshCount += 40;
                                 objBundle100.SetActive(false);
                             }
                             else if (productId.CompareTo(Define.IAP_ADS_FREE) == 0)
@@ -516,7 +516,7 @@ public class ShopPopup : DGPopup
 
                             DGSingleton<GameData>.Instance.user.GemCount += gemCount;
                             DGSingleton<GameData>.Instance.user.HammerCount += hammerCount;
-                            DGSingleton<GameData>.Instance.user.RefreshCount += rotateCount;
+                            DGSingleton<GameData>.Instance.user.RefreshCount += refreshCount;
 
                             PlayerPrefs.SetInt(productId, PlayerPrefs.GetInt(productId, 0) + 1);
 
@@ -524,13 +524,13 @@ public class ShopPopup : DGPopup
                             {
                                 GameScene.Instance.RefreshText(true, 1.0f);
                                 EarnItemPopup popEarnItem = DGPopup.Create<EarnItemPopup>(DGSingleton<PrefabPool>.Instance.PREFAB_POPUP_EARN_ITEM, transform.parent);
-                                popEarnItem.Show(gemCount, hammerCount, rotateCount);
+                                popEarnItem.Show(gemCount, hammerCount, refreshCount);
                             }
-                            else if (DGSingleton<GameData>.Instance.currentScreen == GameData.GameScreen.Door && (gemCount+hammerCount+rotateCount) > 0)
+                            else if (DGSingleton<GameData>.Instance.currentScreen == GameData.GameScreen.Door && (gemCount+hammerCount+refreshCount) > 0)
                             {
                                 MainScene.Instance.RefreshText(true, 1.0f);
                                 EarnItemPopup popEarnItem = DGPopup.Create<EarnItemPopup>(DGSingleton<PrefabPool>.Instance.PREFAB_POPUP_EARN_ITEM, transform.parent);
-                                popEarnItem.Show(gemCount, hammerCount, rotateCount);
+                                popEarnItem.Show(gemCount, hammerCount, refreshCount);
                             }
 
                             if (GoogleAnalyticsV4.getInstance() != null)

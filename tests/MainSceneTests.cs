@@ -187,12 +187,12 @@ public class MainSceneTests : PlayerTest
     [Theory]
     [InlineData(2, "AdsBundlePopup(Clone)/txtPrice", "$9.99")]
     [InlineData(13, "AdsPromoPopup(Clone)/txtPrice", "$2.99")]
-    public void PromoPopupAfterAnAd(int seed, string price, string text)
+    public void PromoPopupAfterAnAd(int seed, string pricePath, string expectedPrice)
     {
         Start(true, seed);
         DGSingleton<GameData>.Instance.isAdsShown = true;
         Wait(2f);
-        Assert.Equal(text, Text(price));
+        Assert.Equal(expectedPrice, Text(pricePath));
         Do("tap btnBuy");
         Wait(0.5f);
         Assert.True(Printed("not paid"));
