@@ -58,7 +58,7 @@ public class Cell : MonoBehaviour
                     }
                 }
 
-                if (numActiveLines == 3
+                if (numActiveLines == Define.BLOCK_LINE_LIMIT
                     && blockLines[0].colorGroup == blockLines[1].colorGroup && blockLines[1].colorGroup == blockLines[2].colorGroup)
                 {
                     int rColGroup = blockLines[1].colorGroup;

@@ -330,7 +330,7 @@ public class GameScene : MonoBehaviour
         }
         else
         {
-            if (index == 1)
+            if (index == (int)ItemType.Hammer)
             {
                 if (DGSingleton<GameData>.Instance.user.HammerCount > 0 || DGSingleton<GameData>.Instance.stage == 7)
                 {
@@ -351,7 +351,7 @@ public class GameScene : MonoBehaviour
                     DGPopup.Create<ItemShopPopup>(DGSingleton<PrefabPool>.Instance.PREFAB_POPUP_SHOP_HAMMER, uiPopup);
                 }
             }
-            else if (index == 2 || DGSingleton<GameData>.Instance.stage == 15)
+            else if (index == (int)ItemType.Refresh || DGSingleton<GameData>.Instance.stage == 15)
             {
                 if (DGSingleton<GameData>.Instance.user.RefreshCount > 0 || DGSingleton<GameData>.Instance.stage == 15)
                 {

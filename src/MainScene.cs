@@ -247,7 +247,7 @@ public class MainScene : MonoBehaviour
 								Stage stage = JsonUtility.FromJson<Stage>(loadData["stageData"]["stage"].ToString());
 								if (stage.cells.Count < Define.BOARD_SIZE_X * Define.BOARD_SIZE_Y) {
 									for (int i=0; i<14; i++) {
-										stage.cells.Add(1);
+										stage.cells.Add((int)Stage.CellType.Hidden);
 									}
 								}
 								JSONObject saveParam = new JSONObject(JSONObject.Type.OBJECT);
