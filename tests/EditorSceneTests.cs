@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 17: the level editor, from the main screen's editor button, against the game server stand-in.</summary>
+/// <summary>The level editor, from the main screen's editor button, against the game server stand-in.</summary>
 public class EditorSceneTests : PlayerTest
 {
     static Stage Stage { get { return GameData.Instance.currentStageData; } }

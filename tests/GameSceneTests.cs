@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Jobs 4, 6-10 and 16 in the game scene, played from the main screen's start button.</summary>
+/// <summary>The game scene, played from the main screen's start button.</summary>
 public class GameSceneTests : PlayerTest
 {
     static GameData Data { get { return GameData.Instance; } }

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The main screen and its popups, used through the player (jobs 2, 3, 11-16, 20).</summary>
+/// <summary>The main screen and its popups, used through the player.</summary>
 public class MainSceneTests : PlayerTest
 {
     static User User { get { return DGSingleton<GameData>.Instance.user; } }

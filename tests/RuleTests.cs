@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
 
-/// <summary>The rules, branches and error paths the jobs rest on (issue 13).</summary>
+/// <summary>The rules, branches and error paths the scenes rest on.</summary>
 public class RuleTests : BoardTest
 {
     [Fact]

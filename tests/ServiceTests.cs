@@ -88,7 +88,7 @@ public abstract class BoardTest : PlayerTest
     }
 }
 
-/// <summary>Jobs 5, 18, 19 and 21: obstacles, analytics, interstitial pacing, remote config.</summary>
+/// <summary>Obstacles, analytics, interstitial pacing and remote config.</summary>
 public class ServiceTests : BoardTest
 {
     [Fact]
