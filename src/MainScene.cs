@@ -101,14 +101,12 @@ public class MainScene : MonoBehaviour
                     giftNotYet.SetActive(true);
                     DOVirtual.DelayedCall(1.5f, () => 
                     {
-                        {
-                            btnStart.interactable = true;
-                            btnGift.interactable = true;
-                            giftReady.SetActive(true);
-                            giftNotYet.SetActive(false);
-                            giftParticle.SetActive(true);
-                            DGSingleton<SFXManager>.Instance.PlayEffect("Chest_Particle");
-                        }
+                        btnStart.interactable = true;
+                        btnGift.interactable = true;
+                        giftReady.SetActive(true);
+                        giftNotYet.SetActive(false);
+                        giftParticle.SetActive(true);
+                        DGSingleton<SFXManager>.Instance.PlayEffect("Chest_Particle");
                     });
                 }
                 else
